@@ -1,0 +1,7 @@
+using UnityEngine;
+using ZALVATIA;
+
+public sealed class PrefabSceneAutoSave : MonoBehaviour
+{
+
+}
