@@ -83,7 +83,7 @@ public class GameObjectPool
         return (poolHolder);
     }
 
-    public GameObject GetFreePoolObject(SelectionDelegate selDel)
+    public GameObject GetFreePoolObject(SelectionDelegate selDel = null)
     {
         // setup list for possible free objects
         if (pool == null)

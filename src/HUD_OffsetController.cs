@@ -31,8 +31,8 @@ public sealed class HUD_OffsetController : MonoBehaviour {
 
         // Converts the local position into a UI offset scaled by the root's limited size, so the
         // animated transform moves the UI element.
-        Size actual = UIElementComp.Root.RenderSize;
-        Size size = UIElementComp.Root.LimitSize(actual.width, actual.height);
+        UIElement.Size actual = UIElementComp.Root.RenderSize;
+        UIElement.Size size = ((UIRoot)UIElementComp.Root).LimitSize(actual.width, actual.height);
 
         Vector2 offset = UIElementComp.Offset;
 

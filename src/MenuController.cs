@@ -513,7 +513,7 @@ public class MenuController : MonoSingleton<MenuController>
                             if (!stockItem.NotHeldInBasket())
                             {
                                 var status = MonoSingletonAuto<Shop>.Instance.BuyItem(Shop.BuyType.Normal, stockItemIndex, 1, stats);
-                                if (status == Shop.BuyStatus.OK)
+                                if (status == Shop.BuyStatus.Bought)
                                     menuModeShop.EquipStockItem(stockItemIndex);
                             }
                             
@@ -530,7 +530,7 @@ public class MenuController : MonoSingleton<MenuController>
 
                         stats.totalScore += tweaks.pearlPricing.pearlsForOpeningShop;
                         
-	                    EventManager.Instance.PostEvent("Sfx_HighScore");
+	                    Fabric.EventManager.Instance.PostEvent("Sfx_HighScore");
                         
 	                    if (menuModeShop != null)
 	                    {
@@ -542,7 +542,7 @@ public class MenuController : MonoSingleton<MenuController>
 	            
                 MonoSingleton<GameController>.Instance.SavePrefs();
                 
-                EventManager.Instance.PostEvent("Sfx_Purchase");
+                Fabric.EventManager.Instance.PostEvent("Sfx_Purchase");
                 
                 if (menuModeShop != null)
                 {
@@ -1049,7 +1049,7 @@ public class MenuController : MonoSingleton<MenuController>
 		var tweaks = MonoSingleton<GameController>.Instance.Tweaks;
 		
 		// Reward is Shrinker if we have a premium helmet
-		rewardItemID = (Shop.ItemID) tweaks.rewardsSettings.inviteRewardItemID;
+		rewardItemID = (Shop.ItemID)(int) tweaks.rewardsSettings.inviteRewardItemID;
 		rewardCount = (int) tweaks.rewardsSettings.inviteRewardItemCount;
 		
 		bool hasPremiumHelmet = MonoSingletonAuto<Shop>.Instance.HasPremiumBasketItemInCategory(Shop.ItemCategory.Helmet);
@@ -1180,7 +1180,7 @@ public class MenuController : MonoSingleton<MenuController>
 		// Buy this item
 		var status = MonoSingletonAuto<Shop>.Instance.BuyItem(buyType, itemIndex, itemCount, stats);
 
-		if (status != Shop.BuyStatus.OK)
+		if (status != Shop.BuyStatus.Bought)
 			return false;
 		
 		// Deactivate other items in this category

@@ -164,7 +164,7 @@ public class MenuMode_Brag : MenuLogicMode
 		}
 
 		renderTexture.Release();
-		Destroy(renderTexture);
+		Object.Destroy(renderTexture);
 		return finalFilepath;
 	}
 	

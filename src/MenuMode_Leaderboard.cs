@@ -181,7 +181,7 @@ public class MenuMode_Leaderboard : MenuLogicMode
 
 		foreach(LeaderboardEntry entry in lb)
 		{
-			GameObject gridItem = Instantiate(gridPrefab) as GameObject;
+			GameObject gridItem = Object.Instantiate(gridPrefab) as GameObject;
 			if (gridItem != null)
 			{
 				gridItem.transform.parent = uiStackPanel.transform;
@@ -372,7 +372,7 @@ public class MenuMode_Leaderboard : MenuLogicMode
 			int childCount = uiStackPanel.transform.childCount;
 			for (int i=childCount-1;i >= 0;--i)
 			{
-				Destroy(uiStackPanel.transform.GetChild(i).gameObject);
+				Object.Destroy(uiStackPanel.transform.GetChild(i).gameObject);
 			}
 		}
 	}

@@ -124,7 +124,7 @@ public class MenuMode_Shop : MenuLogicMode {
 		}
 		
 		// don't receive input while a dialog is active...
-		if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 			
 			// check for android back button...
 			if (Input.GetKeyDown(KeyCode.Escape) == true) {
@@ -1603,7 +1603,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.UnlockShop_Dialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.PremiumPurchaseEvent(GameController.PurchaseEvent.Initiate);
 					MonoSingleton<MenuController>.Instance.ActivatePremiumPurchaseDialog(OnDialogPremiumPurchaseBuy_Release, OnDialogPremiumPurchaseCancel_Release);
 					squarkMode = SquarkMode.None;
@@ -1612,7 +1612,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.UnlockShopFailed_Dialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					string text;
 					if (MonoSingleton<MenuController>.Instance.PurchasingEnabled == false) {
 						text = TextManager.Msg("ShopMessage_PurchaseBarred");
@@ -1630,7 +1630,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.NotEnoughPearls_Dialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_NotEnoughPearlsToBuyItem"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, null, 0.8f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1638,7 +1638,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.BoughtTooMany_Dialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_AlreadyBoughtItem"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, null, 0.8f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1646,7 +1646,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.HireAdvert_RequestDialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					Shop.StockItem stockItem = MonoSingletonAuto<Shop>.Instance.GetStockItem(stockItemIndex);
 					if (stockItem != null) {
 						string text = string.Format(TextManager.Msg("ShopMessage_FreeHireItemForAD"), gameTweaks.rewardsSettings.freeHireItemCount, stockItem.nounPhrase);
@@ -1658,7 +1658,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.HireAdvert_Showing: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 		    		ScubaAdManager.ShowAd(ZALVATIAAdProviderID.Primary, OnDialogHireAdvertFinished_Release, null, OnDialogHireAdvertShown, ZALVATIAAdTypes.None);
 					squarkMode = SquarkMode.None;
 				}
@@ -1666,7 +1666,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.HireAdvertUnavailable_Dialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_FreeHireUnavailable"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, null, 0.8f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1674,7 +1674,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.SpecialOfferAdvert_RequestDialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					Shop.StockItem stockItem = MonoSingletonAuto<Shop>.Instance.FindStockItemByID((Shop.ItemID)(int)gameTweaks.rewardsSettings.shopSpecialOfferItemID);
 					if (stockItem != null) {
 						string text = string.Format(TextManager.Msg("ShopMessage_SpecialOfferItemForAD"), gameTweaks.rewardsSettings.freeHireItemCount, stockItem.nounPhrase);
@@ -1686,7 +1686,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.SpecialOfferAdvert_Showing: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 		    		ScubaAdManager.ShowAd(ZALVATIAAdProviderID.Primary, OnDialogSpecialOfferAdvertFinished_Release, OnDialogSpecialOfferAdvertNo_Release, OnDialogSpecialOfferAdvertShown, ZALVATIAAdTypes.None);
 					squarkMode = SquarkMode.None;
 				}
@@ -1696,7 +1696,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			//
 
 			case SquarkMode.TutorialDialog1: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_TutorialDialog1"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1704,7 +1704,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 			
 			case SquarkMode.TutorialDialog2: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					Shop.StockItem stockItem = MonoSingletonAuto<Shop>.Instance.FindStockItemByID(tutorial.dialogItemID);
 					if (stockItem != null) {
 						string text = string.Format(TextManager.Msg("ShopMessage_TutorialDialog2"), stockItem.pearlCost, stockItem.nounPhrase);
@@ -1716,7 +1716,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 			
 			case SquarkMode.TutorialDialog3: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					Shop.StockItem stockItem = MonoSingletonAuto<Shop>.Instance.FindStockItemByID(tutorial.dialogItemID);
 					if (stockItem != null) {
 						string text = string.Format(TextManager.Msg("ShopMessage_TutorialDialog3"), stockItem.pearlCost, stockItem.nounPhrase);
@@ -1728,7 +1728,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 			
 			case SquarkMode.TutorialDialog4: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_TutorialDialog4"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1736,7 +1736,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 			
 			case SquarkMode.TutorialDialog5: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_TutorialDialog5"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1746,7 +1746,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			//
 
 			case SquarkMode.GachaChoiceDialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 		    		MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_GachaChoiceDialog"), string.Empty, "Button Yes", string.Empty, "Button No", OnGachaChoiceYes_Released, OnGachaChoiceNo_Released, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1754,7 +1754,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.GachaSpinDialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_GachaSpinDialog"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1762,7 +1762,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 
 			case SquarkMode.GachaWinDialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					Shop.StockItem stockItem = MonoSingletonAuto<Shop>.Instance.FindStockItemByID(tutorial.carouselItemID);
 					if (stockItem != null) {
 						string text;
@@ -1780,7 +1780,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 			
 			case SquarkMode.GachaTomorrowDialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_GachaTomorrowDialog"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, null, null, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1788,7 +1788,7 @@ public class MenuMode_Shop : MenuLogicMode {
 			}
 			
 			case SquarkMode.GachaNoAdverts_Dialog: {
-		    	if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+		    	if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 					MonoSingleton<MenuController>.Instance.ActivateGeneralDialog(TextManager.Msg("ShopMessage_GachaNoAdsDialog"), TextManager.Msg("General_OK"), "Button Stretcher", null, null, OnGachaNoAds_Released, null, OnTutorialDialogCancel, 0.7f, 1.0f);
 					squarkMode = SquarkMode.None;
 				}
@@ -1845,7 +1845,7 @@ public class MenuMode_Shop : MenuLogicMode {
 				}
 				
 				case Tutorial.TutorialAction.WaitForDialog: {
-					if (MenuController.GetDialogMode() == MenuController.DialogMode.Off) {
+					if (MenuController.GetDialogMode() == MenuController.MenuMode.None) {
 						tutorial.NextStage();
 					}
 					else {
@@ -1976,7 +1976,7 @@ public class MenuMode_Shop : MenuLogicMode {
 						// A gacha quantity of 0 means a 24-hour rental of one item. A positive
 						// quantity gives that many uses.
 						int gachaQuantity = (tutorial.gachaQuantity > 0) ? tutorial.gachaQuantity : 1;
-						Shop.BuyType gachaBuyType = (tutorial.gachaQuantity > 0) ? Shop.BuyType.FreeTreasure : Shop.BuyType.FreeTreasure24Hours;
+						Shop.BuyType gachaBuyType = (tutorial.gachaQuantity > 0) ? Shop.BuyType.FreeHireSingleUse : Shop.BuyType.FreeHire24Hours;
 						if (BuyStockItem(gachaBuyType, carouselItemIndex, gachaQuantity, false) == true) {
 							EquipStockItem(carouselItemIndex);
 						}

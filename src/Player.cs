@@ -553,14 +553,14 @@ public sealed class Player : MonoBehaviour
                     // When the basket still holds more than one use, the save effect plays instead
                     // of the break effect, because the helmet stays on.
                     vfx = (basket != null && (int)basket.contentCount > 1) ?
-                        VFXPrefabInfo.VFXPrefabType.HelmetAirSave :
-                        VFXPrefabInfo.VFXPrefabType.HelmetBreakTitanium;
+                        VFXPrefabInfo.VFXPrefabType.HelmetHitTitanium :
+                        VFXPrefabInfo.VFXPrefabType.HelmetSmashTitanium3;
                     break;
 
                 case Shop.ItemID.HitHelmetTitanium5:
                     vfx = (basket != null && (int)basket.contentCount > 1) ?
-                        VFXPrefabInfo.VFXPrefabType.HelmetAirSave :
-                        VFXPrefabInfo.VFXPrefabType.HelmetBreakKeepText;
+                        VFXPrefabInfo.VFXPrefabType.HelmetHitTitanium :
+                        VFXPrefabInfo.VFXPrefabType.HelmetSmashTitanium5;
                     break;
 
                 default:

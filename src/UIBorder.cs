@@ -622,7 +622,7 @@ public sealed class UIBorder : UIDecorator
 					// set; with just one set, the atlas material is copied instead.
 					if (this.atlasOverrideMaterial != null && this.atlasOverrideMaterialHD != null)
 					{
-						if (MonoSingletonAuto<UIManager>.Instance.Definition == UIManager.SDefinition.NORMAL)
+						if (MonoSingletonAuto<UIManager>.Instance.Definition == UIDefinition.SD)
 						{
 							this.material = new Material(this.atlasOverrideMaterial);
 						}

@@ -3,7 +3,7 @@ using UnityEngine;
 using ZALVATIA;
 
 [ExecuteInEditMode]
-public class UIElement : MonoBehaviour
+public partial class UIElement : MonoBehaviour
 {
     //***** Helper Structures *****//
     protected struct MinMax
@@ -88,6 +88,7 @@ public class UIElement : MonoBehaviour
         BottomToTop,
         Radial,
         RadialReverse,
+        None = Solid,
     };
 
     public enum HorizontalAlignmentType
@@ -114,6 +115,17 @@ public class UIElement : MonoBehaviour
         ParentMeasure = 0x20,
         ParentArrange = 0x40,
         ParentRender = 0x80,
+        All = 0xFF,
+        BuildContent = Measure | Render,
+        GenerateContent = Measure | Arrange | Render,
+        Children = RenderRecursive | Mesh,
+        Layout = Measure | Arrange,
+        Draw = Render | Mesh,
+        Samples = Mesh,
+        Colours = Mesh,
+        Visibility = Render | ParentMeasure,
+        DestMask = Render,
+        Size = Measure | Arrange | ParentMeasure,
     };
 
     public enum MarginModeType
@@ -141,6 +153,8 @@ public class UIElement : MonoBehaviour
         Visible,
         Hidden,
         Collapsed,
+        Full = Visible,
+        Invisible = Hidden,
     };
 
     //***** Protected Variables *****//
@@ -520,7 +534,7 @@ public class UIElement : MonoBehaviour
         }
     }
 
-    public void InvalidateRecursive(InvalidateFlags flags, bool refreshRelationships)
+    public void InvalidateRecursive(InvalidateFlags flags = InvalidateFlags.All, bool refreshRelationships = true)
     {
         UIElement.InvalidateRecursiveInternal(this.transform, flags, refreshRelationships);
     }

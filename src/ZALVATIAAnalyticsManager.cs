@@ -168,6 +168,8 @@ public sealed class ZALVATIAAnalyticsManager : MonoSingletonAuto<ZALVATIAAnalyti
         logLevel = level;
     }
     
+    public enum UploadLevel { Server, ServerAndLocalImmediately }
+
     public static void LogEvent(string eventId, Dictionary<string, object> parameters, int eventLogLevel)
     {
         if (eventLogLevel <= logLevel)

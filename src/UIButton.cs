@@ -1,0 +1,6 @@
+/// <summary>
+/// A control the menus find by name and hook through onClickEvent and onReleaseEvent.
+/// </summary>
+public class UIButton : UIControl
+{
+}

@@ -1,0 +1,5 @@
+public enum ZALVATIAAdNetworks
+{
+    None,
+    Fuse,
+}

@@ -1,0 +1,5 @@
+public enum ZALVATIAAdProviderID
+{
+    Primary,
+    Secondary,
+}

@@ -1,0 +1,8 @@
+public enum ZALVATIAAdTypes
+{
+    None,
+    Video,
+    View,
+    Reward,
+    Flex,
+}

@@ -1,0 +1,9 @@
+// Stand-in for Fabric's DSPType.
+namespace Fabric
+{
+	public enum DSPType
+	{
+		LowPass,
+		HighPass
+	}
+}

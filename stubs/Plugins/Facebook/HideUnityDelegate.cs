@@ -1,0 +1,5 @@
+// Stand-in for the Facebook SDK's HideUnityDelegate.
+namespace Facebook
+{
+	public delegate void HideUnityDelegate(bool isUnityShown);
+}

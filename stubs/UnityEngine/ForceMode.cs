@@ -1,0 +1,8 @@
+// Stands in for the Unity engine's ForceMode.
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Acceleration = 5
+    }
+}

@@ -1,0 +1,9 @@
+// Stands in for the Unity engine's MeshFilter.
+namespace UnityEngine
+{
+    public sealed class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the Unity engine's PhysicMaterial.
+namespace UnityEngine
+{
+    public class PhysicMaterial : Object
+    {
+    }
+}

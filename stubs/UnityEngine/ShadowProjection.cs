@@ -1,0 +1,8 @@
+// Stands in for the Unity engine's ShadowProjection.
+namespace UnityEngine
+{
+    public enum ShadowProjection
+    {
+        CloseFit
+    }
+}

@@ -1,0 +1,12 @@
+// Stands in for the Unity engine's Texture.
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        internal int m_Width;
+        internal int m_Height;
+
+        public int width { get { return m_Width; } }
+        public int height { get { return m_Height; } }
+    }
+}

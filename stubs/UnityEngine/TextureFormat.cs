@@ -1,0 +1,8 @@
+// Stands in for the Unity engine's TextureFormat.
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        RGB24
+    }
+}

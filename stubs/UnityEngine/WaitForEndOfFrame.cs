@@ -1,0 +1,7 @@
+// Stands in for the Unity engine's WaitForEndOfFrame: a coroutine resumes at the end of the frame.
+namespace UnityEngine
+{
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+}

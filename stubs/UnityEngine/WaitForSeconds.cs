@@ -1,0 +1,10 @@
+// Stands in for the Unity engine's WaitForSeconds: a coroutine waits this long in scaled time.
+namespace UnityEngine
+{
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+}
