@@ -20,9 +20,11 @@ public abstract class GameTest : IDisposable
 		UnityEngine.Debug.writer = Log;
 	}
 
-	// As a new run of the program: every object is gone and the singletons may be built again.
+	// As a new run of the program: every object is gone, the singletons may be built again and
+	// Core is not yet initialised.
 	protected static void NewProcess() {
 		HeadlessPlayer.Reset();
+		typeof(Core).GetField( "initialised", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, false );
 		foreach( Type type in typeof(GameController).Assembly.GetTypes() ) {
 			for( Type t = type.BaseType; t != null; t = t.BaseType ) {
 				if( t.IsGenericType && t.GetGenericTypeDefinition() == typeof(MonoSingletonAuto<>) && !type.ContainsGenericParameters ) {
