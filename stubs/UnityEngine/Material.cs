@@ -21,7 +21,7 @@ namespace UnityEngine
         }
 
         public Shader shader { get; private set; }
-        public string[] shaderKeywords { get; set; }
+        public string[] shaderKeywords { get; set; } = new string[0];
         public Color color { set { SetColor("_Color", value); } }
         public Vector2 mainTextureScale { set { properties["_MainTex_Scale"] = value; } }
 

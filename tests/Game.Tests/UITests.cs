@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class UITests : GameTest
+{
+	// A 100x100 texture: "Image" is 40x20 of it, "Frame" 20x20 with a quarter (5 px) border.
+	static UIAtlas Atlas() {
+		Material material = new Material( (Shader)null );
+		material.mainTexture = new Texture2D( 100, 100 );
+		return SceneObject.Make<UIAtlas>( "Atlas", a => {
+			a.material = material;
+			a.sprites = new List<UIAtlas.SpriteInfo> {
+				new UIAtlas.SpriteInfo { name = "Image", uvs = new UIAtlas.SpriteUVs { width = 0.4f, height = 0.2f } },
+				new UIAtlas.SpriteInfo { name = "Frame", uvs = new UIAtlas.SpriteUVs { width = 0.2f, height = 0.2f }, border = new Vector4( 0.25f, 0.25f, 0.25f, 0.25f ) },
+			};
+		} );
+	}
+
+	// Root > grid (top left) > stack > [text "ABC", border "Frame" > image "Image"].
+	[Fact]
+	public void RootMeasuresAndArrangesItsTree() {
+		UIAtlas atlas = Atlas();
+		UIFont font = SceneObject.Make<UIFont>( "Font", f => {
+			f.material = new Material( (Shader)null );
+			f.fontInformation.lineHeight = 16f;
+			foreach( char c in "ABC" ) { f.fontInformation.chars.Add( new UIFont.CharInformation { id = c, advanceX = 10, w = 10 } ); }
+		} );
+		UIFontStyle style = SceneObject.Make<UIFontStyle>( "Style", s => s.font = font );
+
+		UIRoot root = SceneObject.Make<UIRoot>( "Menu" );
+		root.gameObject.SetActive( false );
+		UIGrid grid = SceneObject.Make<UIGrid>( "Grid", g => { g.HorizontalAlignment = UIElement.HorizontalAlignmentType.Left; g.VerticalAlignment = UIElement.VerticalAlignmentType.Top; }, root.transform );
+		UIStackPanel stack = SceneObject.Make<UIStackPanel>( "Stack", null, grid.transform );
+		UITextBlock text = SceneObject.Make<UITextBlock>( "Text", t => { t.FontStyle = style; t.Text = "ABC"; }, stack.transform );
+		UIBorder border = SceneObject.Make<UIBorder>( "Border", b => { b.Type = UIBorder.BorderType.NineSlice; b.Atlas = atlas; b.AtlasSprite = "Frame"; b.SetBorderFromSprite = true; }, stack.transform );
+		UIImage image = SceneObject.Make<UIImage>( "Image", i => { i.Type = UIImage.ImageType.Atlas; i.Atlas = atlas; i.AtlasSprite = "Image"; i.Width = 40f; i.Height = 20f; }, border.transform );
+		root.gameObject.SetActive( true );
+		Frames( 1 );
+		Assert.Equal( new UIElement.Size( 50f, 46f ), stack.DesiredSize );
+		Assert.Equal( new UIElement.Size( 50f, 46f ), grid.RenderSize );
+		Assert.Equal( new UIElement.Size( 50f, 16f ), text.RenderSize );
+		Assert.Equal( new Rect( 0f, 16f, 50f, 30f ), UIUtility.CalculateRenderRect( border ) );
+		Assert.Equal( new Rect( 5f, 21f, 40f, 20f ), UIUtility.CalculateRenderRect( image ) );
+		Assert.Equal( new Vector3( 5f, -5f, 0f ), image.transform.localPosition );
+
+		// A longer text is laid out again through the queues; a collapsed element takes no space.
+		text.Text = "ABCABC";
+		Frames( 1 );
+		Assert.Equal( new Rect( 0f, 16f, 60f, 30f ), UIUtility.CalculateRenderRect( border ) );
+		Assert.Equal( new Rect( 10f, 21f, 40f, 20f ), UIUtility.CalculateRenderRect( image ) );
+		text.Visibility = UIElement.VisibilityType.Collapsed;
+		Frames( 1 );
+		Assert.Equal( new Rect( 0f, 0f, 50f, 30f ), UIUtility.CalculateRenderRect( border ) );
+		Assert.DoesNotContain( "Error: ", Log.ToString() );
+	}
+
+	static UIButton Button( string name, UIRoot root ) {
+		return SceneObject.Make<UIButton>( name, b => {
+			b.Width = 100f;
+			b.Height = 50f;
+			b.HorizontalAlignment = UIElement.HorizontalAlignmentType.Left;
+			b.VerticalAlignment = UIElement.VerticalAlignmentType.Top;
+		}, root.transform );
+	}
+
+	static void Touch( float x, float y, TouchPhase phase ) {
+		Input.SetTouches( new Touch( new Vector2( x, Screen.height - y ), phase ) );
+		Frames( 1 );
+	}
+
+	// The menus hook a button through MenuLogicMode: its press grows it and its release restores it.
+	[Fact]
+	public void ATouchClicksAndReleasesAButtonUnlessAModalRootIsShown() {
+		UIRoot root = SceneObject.Make<UIRoot>( "Menu" );
+		UIButton play = Button( "ButtonPlay", root );
+		int clicks = 0, releases = 0;
+		MenuLogicMode mode = new MenuLogicMode { uiRoot = root.gameObject };
+		mode.AddButtonMapping( ref play, "ButtonPlay", c => clicks++, c => releases++ );
+		Frames( 1 );
+
+		Touch( 50f, 25f, TouchPhase.Began );
+		Assert.Equal( 1, clicks );
+		Assert.Equal( new Vector2( 1.1f, 1.1f ), play.Scale );
+		Touch( 60f, 200f, TouchPhase.Moved );
+		Touch( 60f, 200f, TouchPhase.Ended );
+		Assert.Equal( 1, releases );
+		Assert.Equal( new Vector2( 1f, 1f ), play.Scale );
+
+		// A press outside does nothing, nor does sliding onto the button.
+		Touch( 50f, 100f, TouchPhase.Began );
+		Touch( 50f, 25f, TouchPhase.Moved );
+		Touch( 50f, 25f, TouchPhase.Ended );
+		Assert.Equal( 1, clicks );
+		Assert.Equal( 1, releases );
+
+		// While a modal root is shown only its own buttons answer.
+		UIRoot dialog = SceneObject.Make<UIRoot>( "Dialog", r => r.Modal = true );
+		UIButton ok = Button( "ButtonOK", dialog );
+		int oks = 0;
+		ok.onClickEvent += c => oks++;
+		Frames( 1 );
+		Touch( 50f, 25f, TouchPhase.Began );
+		Touch( 50f, 25f, TouchPhase.Ended );
+		Assert.Equal( 1, clicks );
+		Assert.Equal( 1, oks );
+		dialog.gameObject.SetActive( false );
+		Touch( 50f, 25f, TouchPhase.Began );
+		Assert.Equal( 2, clicks );
+		Assert.DoesNotContain( "Error: ", Log.ToString() );
+	}
+}
