@@ -1,6 +1,6 @@
 // Stands in for the Unity engine's Application, as on an Android device with no network. No scene
 // exists, so loading a level loads nothing and logs that it is missing. The host or a test sets
-// persistentDataPath.
+// persistentDataPath, and a test may make the network reachable.
 using System;
 
 namespace UnityEngine
@@ -12,7 +12,7 @@ namespace UnityEngine
         public static bool isWebPlayer { get { return false; } }
         public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string persistentDataPath { get; set; }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        public static NetworkReachability internetReachability { get; set; }
         public static bool genuineCheckAvailable { get { return true; } }
         public static bool genuine { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;
