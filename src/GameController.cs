@@ -268,6 +268,7 @@ public class GameController : MonoSingleton<GameController> {
 
 		// Start up IAP checker
 		StartCoroutine( CheckForIAPPrices() );
+		StartCoroutine( CheckForJoypadAccessory() );
 
 		// Inform the game that all game components are ready
 		if( MonoSingleton<GameFlowController>.ValidInstance( false ) ) {
