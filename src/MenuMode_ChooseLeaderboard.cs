@@ -14,7 +14,7 @@ public class MenuMode_ChooseLeaderboard : MenuLogicMode
 	{
 		base.Begin(prevMode);
 
-		this.AddUIRoot();
+		this.AddUIRoot(true);
 		if (uiRoot == null)
 			return;
 
@@ -58,7 +58,7 @@ public class MenuMode_ChooseLeaderboard : MenuLogicMode
 		RemoveButtonMapping(uiButtonGC, null, OnButtonGC_Release);
 		RemoveButtonMapping(uiButtonCancel, null, OnButtonCancel_Release);
 
-		this.RemoveUIRoot();
+		this.RemoveUIRoot(true);
 	}
 
 	private void OnButtonFB_Release(UIControl control)

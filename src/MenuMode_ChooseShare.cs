@@ -15,7 +15,7 @@ public class MenuMode_ChooseShare : MenuLogicMode
 	{
 		base.Begin(prevMode);
 
-		this.AddUIRoot();
+		this.AddUIRoot(true);
 		if (uiRoot == null)
 			return;
 
@@ -57,7 +57,7 @@ public class MenuMode_ChooseShare : MenuLogicMode
 		RemoveButtonMapping(uiButtonShare, null, OnButtonShare_Release);
 		RemoveButtonMapping(uiButtonCancel, null, OnButtonCancel_Release);
 
-		this.RemoveUIRoot();
+		this.RemoveUIRoot(true);
 	}
 
 	private void OnButtonFB_Release(UIControl control)

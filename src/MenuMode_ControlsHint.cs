@@ -12,7 +12,7 @@ public class MenuMode_ControlsHint : MenuLogicMode
 	{
 		base.Begin(prevMode);
 
-		this.AddUIRoot();
+		this.AddUIRoot(true);
 		if (uiRoot == null)
 			return;
 
@@ -84,7 +84,7 @@ public class MenuMode_ControlsHint : MenuLogicMode
 		RemoveButtonMapping(uiButtonOkay, null, OnButtonOkay_Release);
 		RemoveButtonMapping(uiButtonCancel, null, OnButtonCancel_Release);
 
-		this.RemoveUIRoot();
+		this.RemoveUIRoot(true);
 	}
 
 	private void OnButtonOkay_Release(UIControl control)

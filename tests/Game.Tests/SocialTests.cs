@@ -21,19 +21,25 @@ static class SceneObject
 // The social stand-ins are offline: every request fails at once.
 public class SocialTests : GameTest
 {
-	// The cameras, the leaderboard and the brag dialog's root, then the game.
+	// The cameras, the front end, the leaderboard, the share picker and the brag dialog's root, then
+	// the game.
 	MenuController Scene() {
 		SceneObject.Make<CameraController>( "CameraController", c => {
 			c.mainCamera = SceneObject.Make<Camera>( "MainCamera" );
+			c.titleCamera = SceneObject.Make<Camera>( "TitleCamera" );
 			c.leaderboardCamera = SceneObject.Make<Camera>( "LeaderboardCamera" );
 			c.bragCamera = SceneObject.Make<Camera>( "BragCamera" );
 		} );
 		UIRoot bragRoot = SceneObject.Make<UIRoot>( "BragDialog" );
 		SceneObject.Make<UITextBlock>( "1TextBlock", null, bragRoot.transform );
+		UIRoot shareRoot = SceneObject.Make<UIRoot>( "ChooseShareDialog" );
+		SceneObject.Make<UIButton>( "Button1Facebook", null, shareRoot.transform );
 		MenuController menu = SceneObject.Make<MenuController>( "MenuController", m => {
 			m.menuCameraBrag = SceneObject.Make<Camera>( "MenuCameraBrag" );
 			m.menus = new List<GameObject>( new GameObject[16] );
 			m.menus[(int)MenuController.MenuMode.BragDialog] = bragRoot.gameObject;
+			m.menus[(int)MenuController.MenuMode.ChooseShareDialog] = shareRoot.gameObject;
+			m.menus[(int)MenuController.MenuMode.FrontEnd] = SceneObject.Make<UIRoot>( "FrontEnd" ).gameObject;
 			m.menus[(int)MenuController.MenuMode.Leaderboard] = SceneObject.Make<UIRoot>( "Leaderboard" ).gameObject;
 		} );
 		StartGame();
@@ -52,8 +58,14 @@ public class SocialTests : GameTest
 		case "login": menu.FacebookLogin(); break;
 		case "leaderboard": MenuController.SetMode( MenuController.MenuMode.Leaderboard ); break;
 		case "invite": menu.FacebookPostInvite( TextManager.Msg( "InviteMessage_InviteTextFacebook" ) ); break;
+		case "brag":
+			// The share picker, a dialog with a root of its own, leads to the brag post
+			MenuController.SetDialogMode( MenuController.MenuMode.ChooseShareDialog );
+			Frames( 1 );
+			StartTests.Tap();
+			break;
 		default:
-			menu.bragTarget = request == "brag" ? MenuController.BragTarget.Facebook : MenuController.BragTarget.Twitter;
+			menu.bragTarget = MenuController.BragTarget.Twitter;
 			MenuController.SetDialogMode( MenuController.MenuMode.BragDialog );
 			break;
 		}
@@ -65,6 +77,7 @@ public class SocialTests : GameTest
 		MenuController.SetDialogMode( MenuController.MenuMode.None );
 		Frames( 1 );
 		Assert.Equal( MenuController.MenuMode.FrontEnd, MenuController.GetMode() );
+		Assert.True( menu.menus[(int)MenuController.MenuMode.FrontEnd].activeSelf );
 		Assert.DoesNotContain( "Error: ", Log.ToString() );
 	}
 }
