@@ -9,8 +9,8 @@ public class LevelTests : GameTest
 	static GameObject KitPiecePrefab( string name, int id ) {
 		GameObject piece = new GameObject( name, typeof(KitPiece) );
 		piece.GetComponent<KitPiece>().id = id;
-		DiveTests.Child( "Top", piece.transform, typeof(MeshRenderer) );
-		GameObject end = DiveTests.Child( "End", piece.transform, typeof(MeshRenderer) );
+		Child( "Top", piece.transform, typeof(MeshRenderer) );
+		GameObject end = Child( "End", piece.transform, typeof(MeshRenderer) );
 		end.transform.localPosition = new Vector3( 0.0f, -20.0f, 0.0f );
 		piece.GetComponent<KitPiece>().endLocator = end;
 		piece.SetActive( false );
@@ -24,13 +24,14 @@ public class LevelTests : GameTest
 		pearl.SetActive( false );
 		new GameObject( "PickupPrefabs", typeof(PickupPrefabs) ).GetComponent<PickupPrefabs>().prefabs.Add( pearl );
 		GameObject main = KitPiecePrefab( "Main", 2 );
-		DiveTests.Child( "PearlSpawner", main.transform, typeof(PickupSpawner) ).GetComponent<PickupSpawner>().pickupType = Pickup.PickupType.Pearl;
+		Child( "PearlSpawner", main.transform, typeof(PickupSpawner) ).GetComponent<PickupSpawner>().pickupType = Pickup.PickupType.Pearl;
 		KitPiecePrefabs kit = new GameObject( "KitPiecePrefabs", typeof(KitPiecePrefabs) ).GetComponent<KitPiecePrefabs>();
 		kit.startPrefabs.Add( KitPiecePrefab( "Start", 1 ) );
 		kit.mainPrefabs.Add( main );
-		DiveTests.SceneCameras();
-		Player player = DiveTests.ScenePlayer();
-		GameController game = DiveTests.SceneGame( player );
+		Cameras();
+		Player player = Diver();
+		GameController game = StartGame( player );
+		game.Stats.shownControlsHintDialog = true;	// A returning player: no controls hint
 
 		GameController.SetMode( GameController.GameMode.Start );	// As Play does
 		KitPiece[] level = (KitPiece[])UnityEngine.Object.FindObjectsOfType( typeof(KitPiece) );
@@ -54,13 +55,13 @@ public class LevelTests : GameTest
 
 		PickupPearl[] pearls = (PickupPearl[])UnityEngine.Object.FindObjectsOfType( typeof(PickupPearl) );
 		Assert.Equal( level.Length, pearls.Length );
-		DiveTests.Message( player, "OnTriggerEnter", pearls[0].GetComponent<Collider>() );
+		Message( player, "OnTriggerEnter", pearls[0].GetComponent<Collider>() );
 		Assert.Equal( 1, (int)game.Stats.score );
 		Assert.False( pearls[0].gameObject.activeSelf );
 
 		GameObject floor = new GameObject( "Floor" );
 		floor.tag = "OceanFloor";
-		DiveTests.Message( player, "OnControllerColliderHit", DiveTests.Hit( floor ) );
+		Message( player, "OnControllerColliderHit", Hit( floor ) );
 		Assert.Equal( GameController.GameMode.Surface, GameController.GetMode() );	// The level goes back to its pools
 		Assert.Empty( UnityEngine.Object.FindObjectsOfType( typeof(KitPiece) ) );
 		Assert.Empty( UnityEngine.Object.FindObjectsOfType( typeof(PickupPearl) ) );
@@ -69,7 +70,7 @@ public class LevelTests : GameTest
 
 	[Fact]
 	public void CameraSnapsToTheTitleThenBlendsToTheNextCamera() {
-		CameraController cameras = DiveTests.SceneCameras();
+		CameraController cameras = Cameras();
 		cameras.titleCamera.transform.position = new Vector3( 0.0f, 0.0f, -10.0f );
 		cameras.settingsCamera.transform.position = new Vector3( 10.0f, 0.0f, -10.0f );
 		cameras.mainCamera.fieldOfView = 40.0f;

@@ -12,17 +12,17 @@ public class SavedDataTests : GameTest
 
 	[Fact]
 	public void PauseButtonAndApplicationPauseFreezeADive() {
-		StartTests.Menus( (MenuMode.FrontEnd, new[] { "ButtonPlay" }), (MenuMode.MainGame, new[] { "ButtonPause" }) );
+		Menus( (MenuMode.FrontEnd, Root( "FrontEnd", "ButtonPlay" )), (MenuMode.MainGame, Root( "MainGame", "ButtonPause" )) );
 		GameController game = StartGame();
-		StartTests.Tap();
+		Tap();
 		Frames( 2 );
 		Assert.Equal( GameController.GameMode.MainLoop, GameController.GetMode() );
 		Assert.Equal( MenuMode.MainGame, MenuController.GetMode() );
 
-		StartTests.Tap();
+		Tap();
 		Assert.True( game.PauseState );
 		Assert.Equal( 0.0f, Time.timeScale );
-		StartTests.Tap();
+		Tap();
 		Assert.False( game.PauseState );
 		Assert.Equal( 1.0f, Time.timeScale );
 
@@ -32,7 +32,7 @@ public class SavedDataTests : GameTest
 		HeadlessPlayer.ApplicationPause( false );
 		Frames( 2 );
 		Assert.Equal( 0.0f, Time.timeScale );
-		StartTests.Tap();
+		Tap();
 		Assert.Equal( 1.0f, Time.timeScale );
 		Assert.DoesNotContain( "Error: ", Log.ToString() );
 
@@ -43,16 +43,13 @@ public class SavedDataTests : GameTest
 
 	[Fact]
 	public void EscapeOnTheFrontEndOpensQuitAndNoReturns() {
-		StartTests.Menus( (MenuMode.Quit, new[] { "3ButtonQuitNo" }) );
+		Menus( (MenuMode.Quit, Root( "Quit", "3ButtonQuitNo" )) );
 		StartGame();
-		Input.SetKey( KeyCode.Escape, true );
-		Frames( 1 );
-		Input.SetKey( KeyCode.Escape, false );
-		Frames( 1 );
+		Press( KeyCode.Escape );
 		Assert.Equal( MenuMode.Quit, MenuController.GetMode() );
 		Assert.Equal( 0.0f, Time.timeScale );
 
-		StartTests.Tap();
+		Tap();
 		Assert.Equal( MenuMode.FrontEnd, MenuController.GetMode() );
 		Assert.Equal( 1.0f, Time.timeScale );
 		Assert.False( HeadlessPlayer.quitRequested );

@@ -6,16 +6,17 @@ public class SettingsTests : GameTest
 {
 	[Fact]
 	public void MusicAndControlChoicesAreSavedForTheNextStart() {
-		GameController game = ShopTests.Scene( ShopTests.Menus( MenuController.MenuMode.FrontEnd, ShopTests.Root( "FrontEnd", "Button1Settings" ),
-			MenuController.MenuMode.Settings, ShopTests.Root( "Settings", "3ButtonMusicOff", "6ButtonTouch" ) ) );
-		ShopTests.Tap( 0, 1 );
+		Menus( (MenuController.MenuMode.FrontEnd, Root( "FrontEnd", "Button1Settings" )),
+			(MenuController.MenuMode.Settings, Root( "Settings", "3ButtonMusicOff", "6ButtonTouch" )) );
+		GameController game = StartGame( Diver() );
+		Tap( 0, 1 );
 		Assert.Equal( MenuController.MenuMode.Settings, MenuController.GetMode() );
 		Frames( 30 );
-		ShopTests.Tap( 0, 2 );
-		ShopTests.Tap( 1, 2 );
+		Tap( 0, 2 );
+		Tap( 1, 2 );
 		Assert.False( game.Settings.CanPlayMusic );
 		Assert.Equal( GameSettings.ControlMode.Touch, game.Settings.Controls );
-		ShopTests.Escape();		// back to the front end, which saves
+		Press( KeyCode.Escape );		// back to the front end, which saves
 		Assert.Equal( MenuController.MenuMode.FrontEnd, MenuController.GetMode() );
 
 		NewProcess();

@@ -1,72 +1,15 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 public class ShopTests : GameTest
 {
-	// A menu root whose buttons lie in rows from the top of the screen.
-	public static GameObject Root( string name, params string[] buttons ) {
-		GameObject root = new GameObject( name, typeof(UIRoot) );
-		int band = Screen.height / buttons.Length;
-		for( int i = 0; i < buttons.Length; i++ ) {
-			UIButton button = new GameObject( buttons[i], typeof(UIButton) ).GetComponent<UIButton>();
-			button.transform.parent = root.transform;
-			button.VerticalAlignment = UIElement.VerticalAlignmentType.Top;
-			button.Height = band;
-			button.Margin = new RectOffset( 0, 0, i * band, 0 );
-		}
-		return root;
-	}
-
-	// A tap on row `row` of a root with `rows` buttons.
-	public static void Tap( int row, int rows ) {
-		Vector2 at = new Vector2( Screen.width / 2, Screen.height - ( row + 0.5f ) * Screen.height / rows );
-		Input.SetTouches( new Touch( at, TouchPhase.Began ) );
-		Frames( 1 );
-		Input.SetTouches( new Touch( at, TouchPhase.Ended ) );
-		Frames( 1 );
-		Input.SetTouches();
-		Frames( 1 );
-	}
-
-	// MenuController.menus, indexed by MenuMode: pairs of mode and root.
-	public static GameObject[] Menus( params object[] pairs ) {
-		GameObject[] menus = new GameObject[16];
-		for( int i = 0; i < pairs.Length; i += 2 ) {
-			menus[(int)pairs[i]] = (GameObject)pairs[i + 1];
-		}
-		return menus;
-	}
-
-	static Camera Cam( string name ) {
-		return new GameObject( name, typeof(Camera) ).GetComponent<Camera>();
-	}
-
-	// The scene's objects, made before GameController: the cameras, a pooled model of every shop
-	// item, the menus and the player. Runs to the front end.
-	public static GameController Scene( GameObject[] menus ) {
-		CameraController cameras = new GameObject( "CameraController", typeof(CameraController) ).GetComponent<CameraController>();
-		cameras.mainCamera = Cam( "Main" );
-		cameras.titleCamera = Cam( "Title" );
-		cameras.scorecardCamera = Cam( "Scorecard" );
-		cameras.settingsCamera = Cam( "Settings" );
-		cameras.shopCamera = Cam( "Shop" );
-		cameras.leaderboardCamera = Cam( "Leaderboard" );
-		ShopItemPrefabs items = new GameObject( "ShopItemPrefabs", typeof(ShopItemPrefabs) ).GetComponent<ShopItemPrefabs>();
-		items.prefabs = new List<GameObject>();
-		for( Shop.ItemID id = Shop.ItemID.CostumeNormal; id < Shop.ItemID.MAX_ITEM; id++ ) {
-			GameObject model = new GameObject( id.ToString(), typeof(ShopItemInfo) );
-			model.GetComponent<ShopItemInfo>().itemID = id;
-			model.SetActive( false );
-			items.prefabs.Add( model );
-		}
-		new GameObject( "MenuController", typeof(MenuController) ).GetComponent<MenuController>().menus = new List<GameObject>( menus );
-		GameObject player = new GameObject( "Player", typeof(CharacterController), typeof(Player) );
-		GameController game = new GameObject( "GameController", typeof(GameController) ).GetComponent<GameController>();
-		game.playerObject = player;
-		Frames( 30 );
-		return game;
+	// The scene's objects: the cameras, the menus given, a pooled model of every shop item and the
+	// player. Runs to the front end.
+	static GameController Scene( params (MenuController.MenuMode mode, GameObject root)[] menus ) {
+		Menus( menus );
+		ShopItems();
+		return StartGame( Diver() );
 	}
 
 	// The shop, its first item (the hit helmet, 20 pearls) tapped and zoomed in.
@@ -75,13 +18,6 @@ public class ShopTests : GameTest
 		Frames( 30 );
 		Tap( 0, 2 );
 		Frames( 30 );
-	}
-
-	public static void Escape() {
-		Input.SetKey( KeyCode.Escape, true );
-		Frames( 1 );
-		Input.SetKey( KeyCode.Escape, false );
-		Frames( 1 );
 	}
 
 	static string DialogText() {
@@ -96,7 +32,7 @@ public class ShopTests : GameTest
 
 	[Fact]
 	public void ShopBuysRefusesEquipsUsesUpAndKeepsTheBasket() {
-		GameController game = Scene( Menus( MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" ) ) );
+		GameController game = Scene( (MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" )) );
 		Shop shop = Shop.Instance;
 		game.Settings.Dummy = true;		// unlocked
 		game.Stats.totalScore = 25;
@@ -120,12 +56,12 @@ public class ShopTests : GameTest
 		Assert.Null( shop.FindBasketItemByID( Shop.ItemID.HitHelmet ) );
 		Assert.True( shop.FindBasketItemByID( Shop.ItemID.CostumeBoy ).active );
 
-		Escape();	// closes the dialog
-		Escape();	// zooms out
-		Escape();	// leaves the shop, which saves
+		Press( KeyCode.Escape );	// closes the dialog
+		Press( KeyCode.Escape );	// zooms out
+		Press( KeyCode.Escape );	// leaves the shop, which saves
 		Assert.Equal( MenuController.MenuMode.FrontEnd, MenuController.GetMode() );
 		NewProcess();
-		game = Scene( new GameObject[0] );
+		game = Scene();
 		Assert.Equal( 5, (int)game.Stats.totalScore );
 		Assert.Equal( 2, Shop.Instance.GetBasketItemCount() );
 		Assert.Equal( Shop.ItemID.CostumeBoy, game.GetPlayer().GetCostume().itemID );
@@ -134,8 +70,8 @@ public class ShopTests : GameTest
 
 	[Fact]
 	public void PremiumUnlockFailsUnpaidAndLeavesTheShopLocked() {
-		GameController game = Scene( Menus( MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" ),
-			MenuController.MenuMode.PremiumPurchaseDialog, Root( "Premium", "ButtonBuy" ) ) );
+		GameController game = Scene( (MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" )),
+			(MenuController.MenuMode.PremiumPurchaseDialog, Root( "Premium", "ButtonBuy" )) );
 		game.Stats.totalScore = 100;
 		OpenShopOnHelmet();
 		Tap( 1, 2 );		// Buy in a locked shop offers the unlock
@@ -155,7 +91,7 @@ public class ShopTests : GameTest
 
 	[Fact]
 	public void HiresEndAtDeathOrAfterTheirHoursAndTheSaveKeepsThem() {
-		GameController game = Scene( new GameObject[0] );
+		GameController game = Scene();
 		Shop shop = Shop.Instance;
 		MenuController menus = MonoSingleton<MenuController>.Instance;
 		int fish = shop.FindStockItemIndexByID( Shop.ItemID.CostumeFish );
@@ -247,8 +183,8 @@ public class ShopTests : GameTest
 	[Fact]
 	public void AnAdvertNotShownGivesNoHire() {
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		GameController game = Scene( Menus( MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "3ButtonHire" ),
-			MenuController.MenuMode.GeneralDialog, Root( "Dialog", "Button21" ) ) );
+		GameController game = Scene( (MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "3ButtonHire" )),
+			(MenuController.MenuMode.GeneralDialog, Root( "Dialog", "Button21" )) );
 		game.Stats.forceIntoShopMode = -1;
 		OpenShopOnHelmet();
 		Tap( 1, 2 );		// Hire: an advert is offered

@@ -4,35 +4,6 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-	// The scene's camera rig and MenuController, made before GameController as a scene holds them.
-	// Each mode given gets a root with UIRoot and the named UIButtons, at the mode's index in menus.
-	internal static MenuController Menus( params (MenuController.MenuMode mode, string[] buttons)[] roots ) {
-		CameraController cameras = new GameObject( "CameraController", typeof(CameraController) ).GetComponent<CameraController>();
-		cameras.mainCamera = new GameObject( "Main Camera", typeof(Camera) ).GetComponent<Camera>();
-		cameras.titleCamera = new GameObject( "Title Camera", typeof(Camera) ).GetComponent<Camera>();
-		MenuController menu = new GameObject( "MenuController", typeof(MenuController) ).GetComponent<MenuController>();
-		foreach( var r in roots ) {
-			GameObject root = new GameObject( r.mode.ToString(), typeof(UIRoot) );
-			foreach( string name in r.buttons ) {
-				new GameObject( name, typeof(UIButton) ).transform.parent = root.transform;
-			}
-			while( menu.menus.Count <= (int)r.mode ) {
-				menu.menus.Add( null );
-			}
-			menu.menus[(int)r.mode] = root;
-		}
-		return menu;
-	}
-
-	// A touch on the middle of the screen, pressed one frame and released the next.
-	internal static void Tap() {
-		Vector2 middle = new Vector2( Screen.width / 2, Screen.height / 2 );
-		Input.SetTouches( new Touch( middle, TouchPhase.Began ) );
-		Frames( 1 );
-		Input.SetTouches( new Touch( middle, TouchPhase.Ended ) );
-		Frames( 1 );
-	}
-
 	[Fact]
 	public void StandAloneStartReachesFrontEnd() {
 		Menus();

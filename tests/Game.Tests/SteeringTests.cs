@@ -19,12 +19,12 @@ public class SteeringTests : GameTest
 		Assert.Equal( 1.0f, controls.TiltX, 3 );
 
 		game.Settings.Controls = GameSettings.ControlMode.Swipe;	// The drag from the touch-down, in widths
-		DiveTests.Touch( 100.0f, TouchPhase.Began );
+		Touch( 100.0f, Screen.height / 2, TouchPhase.Began );
 		Assert.True( controls.TapPressed );
-		DiveTests.Touch( 100.0f + 0.15f * w, TouchPhase.Moved );
+		Touch( 100.0f + 0.15f * w, Screen.height / 2, TouchPhase.Moved );
 		Assert.False( controls.TapPressed );
 		Assert.Equal( -0.5f, controls.TiltX, 3 );
-		DiveTests.Touch( 100.0f + 0.15f * w, TouchPhase.Ended );
+		Touch( 100.0f + 0.15f * w, Screen.height / 2, TouchPhase.Ended );
 		Assert.True( controls.TapReleased );
 		Assert.Equal( 0.0f, controls.TiltX );
 		Frames( 1 );

@@ -13,21 +13,14 @@ public class TimelineTests : GameTest
 	// share event.
 	[Fact]
 	public void FrontEndPlaysTheTitlesAndHoldsAtTheShareEvent() {
-		UIRoot root = SceneObject.Make<UIRoot>( "FrontEnd" );
-		TimelineController titles = SceneObject.Make<TimelineController>( "MainTimeline", t => {
+		UIRoot root = Make<UIRoot>( "FrontEnd" );
+		TimelineController titles = Make<TimelineController>( "MainTimeline", t => {
 			t.endTime = 5f;
 			t.ranges.Add( new TimelineRange { identifier = "HighScoreRange", startTime = 3f, endTime = 5f } );
 			t.ranges.Add( new TimelineRange { identifier = "DefaultRange", startTime = 0f, endTime = 3f } );
 			t.threads.Add( Thread( "Share", 1f, 2f, TimelineCmd.CmdFlags.hasEvents ) );
 		}, root.transform );
-		SceneObject.Make<CameraController>( "CameraController", c => {
-			c.mainCamera = SceneObject.Make<Camera>( "MainCamera" );
-			c.titleCamera = SceneObject.Make<Camera>( "TitleCamera" );
-		} );
-		SceneObject.Make<MenuController>( "MenuController", m => {
-			m.menus = new List<GameObject>( new GameObject[16] );
-			m.menus[(int)MenuController.MenuMode.FrontEnd] = root.gameObject;
-		} );
+		Menus( (MenuController.MenuMode.FrontEnd, root.gameObject) );
 		StartGame();
 		Frames( 60 );
 		Assert.Equal( MenuController.MenuMode.FrontEnd, MenuController.GetMode() );
@@ -39,7 +32,7 @@ public class TimelineTests : GameTest
 	// The time stops at endTime exactly, where VFXSuicide ends its object.
 	[Fact]
 	public void TimeRunsToEndTimeAndStops() {
-		TimelineController timeline = SceneObject.Make<TimelineController>( "Vfx", t => t.endTime = 1f );
+		TimelineController timeline = Make<TimelineController>( "Vfx", t => t.endTime = 1f );
 		timeline.gameObject.AddComponent<VFXSuicide>();
 		Frames( 15 );
 		Assert.InRange( timeline.Time, 0.45f, 0.55f );
@@ -54,7 +47,7 @@ public class TimelineTests : GameTest
 	[Fact]
 	public void PlayRangePlaysItsRangeAndPauseHoldsTheTime() {
 		List<string> events = new List<string>();
-		TimelineController timeline = SceneObject.Make<TimelineController>( "Timeline", t => {
+		TimelineController timeline = Make<TimelineController>( "Timeline", t => {
 			t.endTime = 10f;
 			t.ranges.Add( new TimelineRange { identifier = "B", startTime = 5f, endTime = 6f } );
 			t.threads.Add( Thread( "Before", 2f, 3f, TimelineCmd.CmdFlags.hasEvents ) );
@@ -81,7 +74,7 @@ public class TimelineTests : GameTest
 	[InlineData( TimelineJumpCallbackData.ReturnType.SkipJump, 1, 1 )]
 	public void AJumpRepeatsItsCount( TimelineJumpCallbackData.ReturnType answer, int passes, int asked ) {
 		int events = 0, jumps = 0;
-		TimelineController timeline = SceneObject.Make<TimelineController>( "Timeline", t => {
+		TimelineController timeline = Make<TimelineController>( "Timeline", t => {
 			t.endTime = 3f;
 			t.threads.Add( Thread( "Loop", 1f, 2f, TimelineCmd.CmdFlags.hasEvents | TimelineCmd.CmdFlags.hasTimeJumps, 2 ) );
 		} );

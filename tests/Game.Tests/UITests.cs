@@ -8,7 +8,7 @@ public class UITests : GameTest
 	static UIAtlas Atlas() {
 		Material material = new Material( (Shader)null );
 		material.mainTexture = new Texture2D( 100, 100 );
-		return SceneObject.Make<UIAtlas>( "Atlas", a => {
+		return Make<UIAtlas>( "Atlas", a => {
 			a.material = material;
 			a.sprites = new List<UIAtlas.SpriteInfo> {
 				new UIAtlas.SpriteInfo { name = "Image", uvs = new UIAtlas.SpriteUVs { width = 0.4f, height = 0.2f } },
@@ -21,20 +21,20 @@ public class UITests : GameTest
 	[Fact]
 	public void RootMeasuresAndArrangesItsTree() {
 		UIAtlas atlas = Atlas();
-		UIFont font = SceneObject.Make<UIFont>( "Font", f => {
+		UIFont font = Make<UIFont>( "Font", f => {
 			f.material = new Material( (Shader)null );
 			f.fontInformation.lineHeight = 16f;
 			foreach( char c in "ABC" ) { f.fontInformation.chars.Add( new UIFont.CharInformation { id = c, advanceX = 10, w = 10 } ); }
 		} );
-		UIFontStyle style = SceneObject.Make<UIFontStyle>( "Style", s => s.font = font );
+		UIFontStyle style = Make<UIFontStyle>( "Style", s => s.font = font );
 
-		UIRoot root = SceneObject.Make<UIRoot>( "Menu" );
+		UIRoot root = Make<UIRoot>( "Menu" );
 		root.gameObject.SetActive( false );
-		UIGrid grid = SceneObject.Make<UIGrid>( "Grid", g => { g.HorizontalAlignment = UIElement.HorizontalAlignmentType.Left; g.VerticalAlignment = UIElement.VerticalAlignmentType.Top; }, root.transform );
-		UIStackPanel stack = SceneObject.Make<UIStackPanel>( "Stack", null, grid.transform );
-		UITextBlock text = SceneObject.Make<UITextBlock>( "Text", t => { t.FontStyle = style; t.Text = "ABC"; }, stack.transform );
-		UIBorder border = SceneObject.Make<UIBorder>( "Border", b => { b.Type = UIBorder.BorderType.NineSlice; b.Atlas = atlas; b.AtlasSprite = "Frame"; b.SetBorderFromSprite = true; }, stack.transform );
-		UIImage image = SceneObject.Make<UIImage>( "Image", i => { i.Type = UIImage.ImageType.Atlas; i.Atlas = atlas; i.AtlasSprite = "Image"; i.Width = 40f; i.Height = 20f; }, border.transform );
+		UIGrid grid = Make<UIGrid>( "Grid", g => { g.HorizontalAlignment = UIElement.HorizontalAlignmentType.Left; g.VerticalAlignment = UIElement.VerticalAlignmentType.Top; }, root.transform );
+		UIStackPanel stack = Make<UIStackPanel>( "Stack", null, grid.transform );
+		UITextBlock text = Make<UITextBlock>( "Text", t => { t.FontStyle = style; t.Text = "ABC"; }, stack.transform );
+		UIBorder border = Make<UIBorder>( "Border", b => { b.Type = UIBorder.BorderType.NineSlice; b.Atlas = atlas; b.AtlasSprite = "Frame"; b.SetBorderFromSprite = true; }, stack.transform );
+		UIImage image = Make<UIImage>( "Image", i => { i.Type = UIImage.ImageType.Atlas; i.Atlas = atlas; i.AtlasSprite = "Image"; i.Width = 40f; i.Height = 20f; }, border.transform );
 		root.gameObject.SetActive( true );
 		Frames( 1 );
 		Assert.Equal( new UIElement.Size( 50f, 46f ), stack.DesiredSize );
@@ -56,7 +56,7 @@ public class UITests : GameTest
 	}
 
 	static UIButton Button( string name, UIRoot root ) {
-		return SceneObject.Make<UIButton>( name, b => {
+		return Make<UIButton>( name, b => {
 			b.Width = 100f;
 			b.Height = 50f;
 			b.HorizontalAlignment = UIElement.HorizontalAlignmentType.Left;
@@ -64,15 +64,10 @@ public class UITests : GameTest
 		}, root.transform );
 	}
 
-	static void Touch( float x, float y, TouchPhase phase ) {
-		Input.SetTouches( new Touch( new Vector2( x, Screen.height - y ), phase ) );
-		Frames( 1 );
-	}
-
 	// The menus hook a button through MenuLogicMode: its press grows it and its release restores it.
 	[Fact]
 	public void ATouchClicksAndReleasesAButtonUnlessAModalRootIsShown() {
-		UIRoot root = SceneObject.Make<UIRoot>( "Menu" );
+		UIRoot root = Make<UIRoot>( "Menu" );
 		UIButton play = Button( "ButtonPlay", root );
 		int clicks = 0, releases = 0;
 		MenuLogicMode mode = new MenuLogicMode { uiRoot = root.gameObject };
@@ -95,7 +90,7 @@ public class UITests : GameTest
 		Assert.Equal( 1, releases );
 
 		// While a modal root is shown only its own buttons answer.
-		UIRoot dialog = SceneObject.Make<UIRoot>( "Dialog", r => r.Modal = true );
+		UIRoot dialog = Make<UIRoot>( "Dialog", r => r.Modal = true );
 		UIButton ok = Button( "ButtonOK", dialog );
 		int oks = 0;
 		ok.onClickEvent += c => oks++;
