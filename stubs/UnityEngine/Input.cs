@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-        static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
+        static readonly HashSet<int> buttons = new HashSet<int>(), buttonsUp = new HashSet<int>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly List<Touch> touches = new List<Touch>();
         static string[] joystickNames = new string[0];
@@ -18,7 +18,6 @@ namespace UnityEngine
         public static DeviceOrientation deviceOrientation { get; set; }
         public static Gyroscope gyro { get; private set; } = new Gyroscope();
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
@@ -28,16 +27,13 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButton(int button) { return buttons.Contains(button); }
-        public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
 
         public static void SetMouseButton(int button, bool down)
         {
-            if (down ? buttons.Add(button) : buttons.Remove(button)) (down ? buttonsDown : buttonsUp).Add(button);
+            if (down) buttons.Add(button);
+            else if (buttons.Remove(button)) buttonsUp.Add(button);
         }
-
-        // No smoothing: GetAxis gives the raw value.
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
         public static float GetAxisRaw(string axisName)
         {
@@ -64,7 +60,6 @@ namespace UnityEngine
         {
             keysDown.Clear();
             keysUp.Clear();
-            buttonsDown.Clear();
             buttonsUp.Clear();
             touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < touches.Count; i++)
