@@ -301,7 +301,6 @@ public class MenuMode_FrontEnd : MenuLogicMode
 
     /// <summary>
     /// If Begin returned early without a root, no mappings were added, so none are removed here.
-    /// The gacha button mapping is not removed in this list.
     /// </summary>
     public override void End(int nextMode)
     {
@@ -317,6 +316,7 @@ public class MenuMode_FrontEnd : MenuLogicMode
 		RemoveButtonMapping(uiButtonSettings, null, OnButtonSettings_Release);
 		RemoveButtonMapping(uiButtonShop1, null, OnButtonShop_Release);
 		RemoveButtonMapping(uiButtonShop2, null, OnButtonShop_Release);
+		RemoveButtonMapping(uiButtonGacha, null, OnButtonGacha_Release);
 
         // Remove UIRoot
         RemoveUIRoot(false);

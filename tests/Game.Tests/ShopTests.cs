@@ -155,6 +155,23 @@ public class ShopTests : GameTest
 		Assert.False( game.GachaSpinAvailable() );
 	}
 
+	// Each return to the front end maps its buttons again: one tap on the gacha button still opens
+	// the shop once.
+	[Fact]
+	public void GachaButtonOpensTheShopOnceAfterTheFrontEndReturns() {
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		GameController game = Scene( (MenuController.MenuMode.FrontEnd, Root( "FrontEnd", "ButtonGacha" )), (MenuController.MenuMode.Shop, Root( "Shop" )) );
+		game.Stats.forceIntoShopMode = -1;
+		game.Stats.lastGachaOfferDateTime = DateTime.MinValue;
+		Frames( 5 );
+		MenuController.SetMode( MenuController.MenuMode.Settings );
+		MenuController.SetMode( MenuController.MenuMode.FrontEnd );
+		Tap();
+		Frames( 30 );
+		Assert.Equal( MenuController.MenuMode.Shop, MenuController.GetMode() );
+		Assert.Equal( 1, game.Stats.sessionAdsOpportunityCount );	// the gacha spin was offered
+	}
+
 	[Fact]
 	public void GachaPicksAnItemThePlayerCanTake() {
 		GameController game = StartGame();
