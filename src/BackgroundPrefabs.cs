@@ -326,7 +326,7 @@ public class BackgroundPrefabs : MonoSingleton<BackgroundPrefabs>
         }
         
         // Skip comparing against new bgs that are cancelled
-        if (!checkBg.gameObject.activeSelf)
+        if (!thisBg.gameObject.activeSelf)
         {
             return false;
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,28 @@ public class LevelTests : GameTest
 		piece.GetComponent<KitPiece>().endLocator = end;
 		piece.SetActive( false );
 		return piece;
+	}
+
+	// A background tile w wide and h high: its renderers mark two corners, centred on it.
+	static GameObject TilePrefab( float w, float h ) {
+		GameObject tile = new GameObject( "Tile", typeof(Background) );
+		Child( "BottomLeft", tile.transform, typeof(MeshRenderer) ).transform.localPosition = new Vector3( -w / 2, -h / 2, 0.0f );
+		Child( "TopRight", tile.transform, typeof(MeshRenderer) ).transform.localPosition = new Vector3( w / 2, h / 2, 0.0f );
+		tile.SetActive( false );
+		return tile;
+	}
+
+	// Whether each joined edge of bg meets an active tile's facing edge along the same line.
+	static bool JoinedBeside( Background bg ) {
+		for( int e = 0; e < bg.edges.Length; e++ ) {
+			Background next = bg.edges[e];
+			if( next == null ) { continue; }
+			Vector3 min, max, nextMin, nextMax;
+			bg.GetEdgeBounds( (Background.EdgeID)e, out min, out max );
+			next.GetEdgeBounds( Background.GetPairedEdge( (Background.EdgeID)e ), out nextMin, out nextMax );
+			if( !next.gameObject.activeSelf || ( nextMin - min ).sqrMagnitude > 0.01f || ( nextMax - max ).sqrMagnitude > 0.01f ) { return false; }
+		}
+		return true;
 	}
 
 	[Fact]
@@ -87,6 +110,25 @@ public class LevelTests : GameTest
 		Assert.Equal( 5.0f, main.position.x, 2 );
 		Frames( 20 );
 		Assert.Equal( new Vector3( 10.0f, 0.0f, -10.0f ), main.position );
+		Assert.True( !Log.ToString().Contains( "Error: " ), Log.ToString() );
+	}
+
+	[Fact]
+	public void BackgroundTilesAreJoinedOnlyToActiveTilesBesideThem() {
+		Make<BackgroundPrefabs>( "BackgroundPrefabs", b => b.levelPrefabs1 = new List<GameObject> { TilePrefab( 16.0f, 20.0f ) } );	// Pooled 8: fewer than the view holds
+		Cameras();
+		Player player = Diver();
+		GameController game = StartGame( player );
+		game.Stats.shownControlsHintDialog = true;
+
+		GameController.SetMode( GameController.GameMode.Start );
+		player.SetMode( Player.PlayerMode.Normal );
+		Input.acceleration = new Vector3( 0.3f, 0.0f, 0.0f );	// Steering left while sinking
+		for( int frame = 0; frame < 1500; frame++ ) {
+			Frames( 1 );	// Tiles culled off the top or right are the ones the new tiles are made from
+			Background[] tiles = (Background[])UnityEngine.Object.FindObjectsOfType( typeof(Background) );
+			Assert.True( tiles.All( JoinedBeside ), "Frame " + frame );
+		}
 		Assert.True( !Log.ToString().Contains( "Error: " ), Log.ToString() );
 	}
 }
