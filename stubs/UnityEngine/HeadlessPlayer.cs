@@ -83,6 +83,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();
+            Application.internetReachability = NetworkReachability.NotReachable;
             quitRequested = false;
         }
 

@@ -25,11 +25,6 @@ public class ShopTests : GameTest
 		return MonoSingleton<MenuController>.Instance.generalDialog.dialogText;
 	}
 
-	public override void Dispose() {
-		Application.internetReachability = NetworkReachability.NotReachable;
-		base.Dispose();
-	}
-
 	[Fact]
 	public void ShopBuysRefusesEquipsUsesUpAndKeepsTheBasket() {
 		GameController game = Scene( (MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" )) );
