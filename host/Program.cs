@@ -21,7 +21,11 @@ public static class Program
 		Directory.CreateDirectory( data );
 		Application.persistentDataPath = data;
 
-		// The stand-alone start that GameController.GameStartup provides, or the full shell
+		// The stand-alone start holds MenuController beside GameController, as the main menu scene does;
+		// the full shell's level scene would hold it
+		if( !shell ) {
+			new GameObject( "MenuController", typeof(MenuController) );
+		}
 		new GameObject( shell ? "GameFlowController" : "GameController", shell ? typeof(GameFlowController) : typeof(GameController) );
 
 		string line;
