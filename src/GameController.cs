@@ -393,10 +393,11 @@ public class GameController : MonoSingleton<GameController> {
 		switch( GetMode() ) {
 		case GameMode.MainLoop:
 		case GameMode.Death:
-			// This sets the field directly rather than the property. The game is then frozen, and
-			// a later PauseState = false restores the time scale. On resume, audio is paused and
-			// music is marked paused so play stays halted until the player unpauses.
-			if( pauseStatus ) { paused = true; Time.timeScale = 0.0f; }
+			// This sets the field directly rather than the property, after starting the stats pause
+			// timer if the game wasn't already paused, so a later PauseState = false measures from it.
+			// The game is then frozen, and that PauseState = false restores the time scale. On resume,
+			// audio is paused and music is marked paused so play stays halted until the player unpauses.
+			if( pauseStatus ) { if( !paused ) { stats.UpdateOnPaused( true ); } paused = true; Time.timeScale = 0.0f; }
 			else {
 				Fabric.FabricManager.Instance.Pause( true );
 				if( settings.CanPlayMusic ) { settings.MusicPaused = true; }

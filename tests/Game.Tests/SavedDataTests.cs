@@ -19,6 +19,7 @@ public class SavedDataTests : GameTest
 		Assert.Equal( GameController.GameMode.MainLoop, GameController.GetMode() );
 		Assert.Equal( MenuMode.MainGame, MenuController.GetMode() );
 
+		DateTime pausing = DateTime.UtcNow;
 		Tap();
 		Assert.True( game.PauseState );
 		Assert.Equal( 0.0f, Time.timeScale );
@@ -34,6 +35,8 @@ public class SavedDataTests : GameTest
 		Assert.Equal( 0.0f, Time.timeScale );
 		Tap();
 		Assert.Equal( 1.0f, Time.timeScale );
+		// Both pauses are timed, the system one from its start: no more than the time that passed
+		Assert.InRange( game.Stats.pausedDuration, 0.0f, (float)( DateTime.UtcNow - pausing ).TotalSeconds );
 		Assert.DoesNotContain( "Error: ", Log.ToString() );
 
 		// The session was saved at the application pause, as a kill in the background would find it
