@@ -149,7 +149,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
                     Type ft = f.FieldType;
-                    if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
+                    if (!Serialized(f) || f.GetValue(c) != null) continue;
                     if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
                 }
@@ -191,7 +191,7 @@ namespace UnityEngine
         }
 
         // Instantiate: copies this tree into map (original -> copy) and wakes the copy. Each
-        // component's fields are copied through its class hierarchy; references into the tree are
+        // component's serialized fields are copied through its class hierarchy; references into the tree are
         // pointed at the copies; lists, arrays and [Serializable] objects are copied too.
         internal void Clone(Dictionary<object, object> map)
         {
@@ -237,8 +237,17 @@ namespace UnityEngine
         {
             for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
             {
-                foreach (FieldInfo f in t.GetFields(Fields)) f.SetValue(dst, CopyValue(f.GetValue(src), map));
+                foreach (FieldInfo f in t.GetFields(Fields))
+                {
+                    if (Serialized(f)) f.SetValue(dst, CopyValue(f.GetValue(src), map));
+                }
             }
+        }
+
+        // As Unity's serializer: public or [SerializeField] fields, not [NonSerialized], not readonly.
+        static bool Serialized(FieldInfo f)
+        {
+            return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly;
         }
 
         // Values of plain types are kept as they are.

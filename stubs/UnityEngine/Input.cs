@@ -1,6 +1,7 @@
 // Stands in for the Unity engine's Input. There is no device: the host or a test sets every
 // value through the setters below. A key's or mouse button's down and up last one frame; a touch
-// that began or moved is stationary in the next frame, and one that ended is gone.
+// that began or moved is stationary in the next frame, and one that ended is gone. Touches drive the
+// mouse, as on a device.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -51,6 +52,11 @@ namespace UnityEngine
         {
             touches.Clear();
             touches.AddRange(current);
+            // As on a device, where mouse simulation is on: mouse button 0 and the mouse position
+            // follow the first touch, down while it lasts and up on the frame it ends.
+            if (touches.Count == 0) return;
+            mousePosition = touches[0].position;
+            SetMouseButton(0, touches[0].phase != TouchPhase.Ended && touches[0].phase != TouchPhase.Canceled);
         }
 
         public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }

@@ -87,6 +87,32 @@ public class DiveTests : GameTest
 	}
 
 	[Fact]
+	public void EnemiesFromOnePoolEachFleeForThemselves() {
+		GameObject eel = new GameObject( "Eel", typeof(EnemyEel) );
+		eel.SetActive( false );
+		Make<EnemyPrefabs>( "EnemyPrefabs", e => e.prefabs.Add( eel ) );
+		Player player = DiverWearing( Shop.BuyType.FreeGift, Shop.ItemID.CostumeGirl );
+		Enemy left = Spawn( player.transform.position - new Vector3( 3.0f, 0.0f, 0.0f ) );
+		Enemy right = Spawn( player.transform.position + new Vector3( 3.0f, 0.0f, 0.0f ) );
+		Assert.NotSame( left, right );
+		Frames( 1 );
+		// Both face right: the left one turns to flee left, the right one flees on
+		Assert.Equal( Enemy.EnemyMode.Turn, left.GetMode() );
+		Assert.Equal( Enemy.EnemyMode.Move, right.GetMode() );
+		Assert.True( !Log.ToString().Contains( "Error: " ), Log.ToString() );
+	}
+
+	// An eel from the level's pool at pos, as KitPiece places it.
+	static Enemy Spawn( Vector3 pos ) {
+		GameObject obj = EnemyPrefabs.Instance.GetNewEnemyByType( Enemy.EnemyType.Eel );
+		obj.transform.parent = null;
+		obj.transform.position = pos;
+		Enemy enemy = obj.GetComponent<Enemy>();
+		enemy.SetSpawnPos();
+		return enemy;
+	}
+
+	[Fact]
 	public void HelmetSavesThePlayerFromOneEnemyHit() {
 		Player player = DiverWearing( Shop.BuyType.FreeHireSingleUse, Shop.ItemID.HitHelmet );
 		Assert.NotNull( player.FindAccessoryByCategory( Shop.ItemCategory.Helmet ) );

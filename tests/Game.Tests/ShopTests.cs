@@ -64,6 +64,32 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void ATouchDragTurnsTheCarouselToTheNextItem() {
+		GameController game = Scene( (MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" )) );
+		game.Settings.Dummy = true;		// unlocked
+		game.Stats.totalScore = 10000;
+		MenuController.SetMode( MenuController.MenuMode.Shop );
+		Frames( 30 );
+		float y = Screen.height / 4;
+		Touch( Screen.width * 0.2f, y, TouchPhase.Began );
+		for( int i = 1; i <= 30; i++ ) {
+			Touch( Screen.width * ( 0.2f + i * 0.7f / 30 ), y, TouchPhase.Moved );
+		}
+		Frames( 10 );	// held still: no fling
+		Touch( Screen.width * 0.9f, y, TouchPhase.Ended );
+		Input.SetTouches();
+		Frames( 60 );
+
+		Tap( 0, 2 );	// zooms in on the item now in front, the second: not the hit helmet
+		Frames( 30 );
+		Tap( 1, 2 );
+		Assert.True( Shop.Instance.IsItemInBasket( Shop.ItemID.HitHelmetTitanium3 ) );
+		Assert.False( Shop.Instance.IsItemInBasket( Shop.ItemID.HitHelmet ) );
+		Assert.Equal( 0, (int)game.Stats.totalScore );
+		Assert.DoesNotContain( "Error: ", Log.ToString() );
+	}
+
+	[Fact]
 	public void PremiumUnlockFailsUnpaidAndLeavesTheShopLocked() {
 		GameController game = Scene( (MenuController.MenuMode.Shop, Root( "Shop", "2ButtonSwipe", "4ButtonBuy" )),
 			(MenuController.MenuMode.PremiumPurchaseDialog, Root( "Premium", "ButtonBuy" )) );
