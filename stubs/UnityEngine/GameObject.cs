@@ -191,8 +191,8 @@ namespace UnityEngine
         }
 
         // Instantiate: copies this tree into map (original -> copy) and wakes the copy. Each
-        // component's serialized fields are copied through its class hierarchy; references into the tree are
-        // pointed at the copies; lists, arrays and [Serializable] objects are copied too.
+        // component's serialized fields are copied through its class hierarchy; references into the
+        // tree are pointed at the copies; lists, arrays and [Serializable] objects are copied too.
         internal void Clone(Dictionary<object, object> map)
         {
             List<GameObject> tree = new List<GameObject>();
