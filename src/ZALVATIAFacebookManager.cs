@@ -272,7 +272,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 
 				FB.API( "/YOUR_FACEBOOK_APP_ID/scores", Facebook.HttpMethod.GET, (FBResult r) => {
 
-					if( r.Text.Length > 0)
+					if( r.Error == null && !string.IsNullOrEmpty(r.Text))
 					{
 						leaderboard = new List<LeaderboardEntry>();
 
@@ -287,6 +287,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 						}
 						catch (Exception e)
 						{
+							leaderboard = null;
 						}
 					}
 					else

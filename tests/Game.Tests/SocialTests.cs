@@ -22,6 +22,7 @@ public class SocialTests : GameTest
 	[Theory]
 	[InlineData( "login", "Facebook_ConnectionFailed" )]
 	[InlineData( "leaderboard", "Facebook_ConnectionFailed" )]
+	[InlineData( "scores", "Facebook_ConnectionFailed" )]
 	[InlineData( "invite", "Facebook_ConnectionFailed" )]
 	[InlineData( "brag", "Facebook_MessageFailed" )]
 	[InlineData( "tweet", "Facebook_MessageFailed" )]
@@ -30,6 +31,12 @@ public class SocialTests : GameTest
 		switch( request ) {
 		case "login": menu.FacebookLogin(); break;
 		case "leaderboard": MenuController.SetMode( MenuController.MenuMode.Leaderboard ); break;
+		case "scores":
+			// Logged in, but the score request answers an error with no text
+			FB.IsLoggedIn = true;
+			FB.ApiText = null;
+			MenuController.SetMode( MenuController.MenuMode.Leaderboard );
+			break;
 		case "invite": menu.FacebookPostInvite( TextManager.Msg( "InviteMessage_InviteTextFacebook" ) ); break;
 		case "brag":
 			// The share picker, a dialog with a root of its own, leads to the brag post
@@ -52,5 +59,11 @@ public class SocialTests : GameTest
 		Assert.Equal( MenuController.MenuMode.FrontEnd, MenuController.GetMode() );
 		Assert.True( menu.menus[(int)MenuController.MenuMode.FrontEnd].activeSelf );
 		Assert.DoesNotContain( "Error: ", Log.ToString() );
+	}
+
+	public override void Dispose() {
+		FB.IsLoggedIn = false;
+		FB.ApiText = "{}";
+		base.Dispose();
 	}
 }

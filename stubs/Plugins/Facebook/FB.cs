@@ -1,5 +1,6 @@
-// Stand-in for the Facebook SDK's FB: a device offline with no account, never logged in. Every
-// call that takes a callback answers it at once, with an error.
+// Stand-in for the Facebook SDK's FB: a device offline with no account, never logged in unless a
+// test logs it in. Every call that takes a callback answers it at once, with an error; a test may
+// set the text of API's answer.
 using System.Collections.Generic;
 using Facebook;
 using UnityEngine;
@@ -8,10 +9,9 @@ public static class FB
 {
 	private const string NoNetwork = "no network";
 
-	public static bool IsLoggedIn
-	{
-		get { return false; }
-	}
+	public static bool IsLoggedIn { get; set; }
+
+	public static string ApiText { get; set; } = "{}";
 
 	public static string UserId
 	{
@@ -48,12 +48,12 @@ public static class FB
 
 	public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
 	{
-		Answer(callback, "{}", NoNetwork);
+		Answer(callback, ApiText, NoNetwork);
 	}
 
 	public static void API(string query, HttpMethod method, FacebookDelegate callback, WWWForm formData)
 	{
-		Answer(callback, "{}", NoNetwork);
+		Answer(callback, ApiText, NoNetwork);
 	}
 
 	private static void Answer(FacebookDelegate callback, string text, string error)
