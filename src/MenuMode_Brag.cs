@@ -165,6 +165,7 @@ public class MenuMode_Brag : MenuLogicMode
 
 		renderTexture.Release();
 		Object.Destroy(renderTexture);
+		Object.Destroy(texture2D);
 		return finalFilepath;
 	}
 	

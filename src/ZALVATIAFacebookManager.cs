@@ -440,6 +440,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 		tex.ReadPixels( new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
 		byte[] screenshot = tex.EncodeToPNG();
+		UnityEngine.Object.Destroy(tex);
 		
 		
 		
@@ -777,6 +778,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 						timer += Time.deltaTime;
 						if( timer > timeout) 
 						{
+							texCo.Dispose();
 							myCompletionDelegate(false, "timeout");
 							yield break;
 						}
@@ -785,13 +787,15 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 					}
 				}
 
-				if( texCo.texture != null)
+				var texture = texCo.texture;
+				texCo.Dispose();
+				if( texture != null)
 				{
 					var newMaterial = new Material(Shader.Find("ZALVATIA/GUI/Diffuse"));
 					newMaterial.name = entry.id.ToString();
-					newMaterial.mainTexture = texCo.texture;
+					newMaterial.mainTexture = texture;
 
-					AddLeaderboardPicture( entry.id, texCo.texture, newMaterial);
+					AddLeaderboardPicture( entry.id, texture, newMaterial);
 				}
 			}
 		}
