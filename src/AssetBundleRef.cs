@@ -273,7 +273,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
 		if (!isRemote) {
             return Application.dataPath + "!/assets" ;
 		} else {
-			return Application.persistentDataPath + "!/" ;
+			return Application.persistentDataPath;
 		}
 	}
 
@@ -282,7 +282,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
 		if (!isRemote) {
             return "jar:file://" + Application.dataPath + "!/assets";
 		} else {
-            return "file:///" + Application.persistentDataPath + "!";
+            return "file:///" + Application.persistentDataPath;
 		}
 	}
 }

@@ -785,9 +785,8 @@ public sealed class AssetManager : MonoSingletonAuto<AssetManager>
 	}
 	private static string ResolveDataPathRoot()
 	{
-		// Every local download path is rooted here, with "!/" appended after the persistent data
-		// folder.
-		return Application.persistentDataPath + "!/";
+		// Every local download path is rooted here, in the persistent data folder.
+		return Application.persistentDataPath + "/";
 	}
 	private static string ResolveDataVersionURLRoot(string remoteContentRootURL, int version)
 	{
