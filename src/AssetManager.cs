@@ -206,7 +206,7 @@ public sealed class AssetRef
 
 		if (AssetManager.CanLog(AssetManager.LogLevel.Verbose))
 		{
-			DebugLog.Debug(assetInfo.destinationPath + " LOADED as " + asset.GetType().ToString());
+			DebugLog.Debug(assetInfo.destinationPath + " LOADED as " + (asset != null ? asset.GetType().ToString() : "null"));
 		}
 
 		OnLoaded();
@@ -304,7 +304,7 @@ public sealed class AssetBlob
 
 	/// <summary>
 	/// Releases one reference per loaded asset, then clears both collections so the blob can be
-	/// filled and loaded again.
+	/// filled and loaded again. An asset still loading gives its reference back when it arrives.
 	/// </summary>
 	public void Unload()
 	{
@@ -378,8 +378,13 @@ public sealed class AssetBlob
 			DebugLog.Debug("Asset Blob : Loaded " + asset.AssetName);
 		}
 
-		// Keyed by AssetPath; Dictionary.Add throws if the same path reports loaded twice for this
-		// blob.
+		// A load that arrives after Unload, or twice for one path, gives its reference back; the rest
+		// are keyed by AssetPath.
+		if (assetRefs.ContainsKey(asset.AssetPath) || !assetNames.Contains(asset.AssetPath) && !assetNames.Contains(asset.Guid))
+		{
+			asset.UnloadAsset();
+			return;
+		}
 		assetRefs.Add(asset.AssetPath, asset);
 
 		if (Loaded)
@@ -548,8 +553,7 @@ public sealed class AssetManager : MonoSingletonAuto<AssetManager>
 			assetReferences.Add(asset, assetRef);
 		}
 
-		// Only one delegate is kept per asset. A later load replaces an earlier caller's callback,
-		// and a null delegate clears it.
+		// Every caller's delegate is kept until the asset reports loaded, and then fires once.
 		RegisterOnLoadCallback(assetRef, del);
 
 		assetRef.LoadAsset(asyncLoad);
@@ -640,12 +644,15 @@ public sealed class AssetManager : MonoSingletonAuto<AssetManager>
 
 	private void RegisterOnLoadCallback(AssetRef assetRef, AssetLoadedDelegate del)
 	{
-		onLoadDelegates[assetRef] = del;
+		AssetLoadedDelegate earlier;
+		onLoadDelegates.TryGetValue(assetRef, out earlier);
+		onLoadDelegates[assetRef] = earlier + del;
 	}
 	public static void OnAssetLoaded(AssetRef assetRef)
 	{
 		AssetLoadedDelegate del;
 		Instance.onLoadDelegates.TryGetValue(assetRef, out del);
+		Instance.onLoadDelegates.Remove(assetRef);
 
 		if (del != null)
 		{
