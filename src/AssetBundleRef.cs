@@ -127,10 +127,10 @@ public sealed class AssetBundleRef : IAssetBundleRef
 	
 	public bool Unload()
 	{
-		if (Loaded == true) {
+		if (refCount > 0) {
 			refCount--;
 
-			if (refCount == 0) {
+			if (refCount == 0 && Loaded == true) {
 				ReleaseBundleI();
 			}
 			return (true);

@@ -708,7 +708,10 @@ public sealed class AssetManager : MonoSingletonAuto<AssetManager>
 				yield return Instance.StartCoroutine(remoteFile.DownloadLocal_Async());
 
 				if (remoteFile.Error)
+				{
 					UnityEngine.Debug.LogError("Error downloading / saving remote file");
+					continue;
+				}
 			}
 
 			string json = File.ReadAllText(filelistPath);
