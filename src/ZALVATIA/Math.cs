@@ -136,7 +136,7 @@ namespace ZALVATIA {
             }
         }
         /// <summary>
-        /// Halves round away from zero because ±0.5 is added before the int cast truncates.
+        /// Halves round away from zero because ±0.5 is added before the value is truncated.
         /// Round(-1.25f, 1) gives -13 / 10 = -1.3. A Precision of zero or less leaves pr at 1.
         /// </summary>
         static public float Round(float Num, int Precision) {
@@ -149,9 +149,9 @@ namespace ZALVATIA {
                     pr *= 10.0f;
                 }
                 if (Num > 0.0f) {
-                    return ((int) ((Num * pr)+0.5f)) / pr;
+                    return ((float) System.Math.Truncate((Num * pr)+0.5f)) / pr;
                 } else {
-                    return ((int) ((Num * pr)-0.5f)) / pr;
+                    return ((float) System.Math.Truncate((Num * pr)-0.5f)) / pr;
                 }
             }
         }
