@@ -2060,12 +2060,12 @@ public class MenuMode_Shop : MenuLogicMode {
 
 					// Finishing the purchase script sets forceIntoShopMode to -1 so it is not
 					// forced again. The gacha date is recorded only when a prize was actually
-					// picked.
+					// picked; the skip to the come-back-tomorrow message leaves no carousel item.
 					if (tutorial.stages == tutorial.purchaseStages) {
 						playerStats.forceIntoShopMode = -1;
 						settingsChanged = true;
 					}
-					else if ((tutorial.stages == tutorial.gachaStages) && (tutorial.gachaQuantity != 0)) {
+					else if ((tutorial.stages == tutorial.gachaStages) && (tutorial.carouselItemID != Shop.ItemID.None)) {
 						playerStats.lastGachaOfferDateTime = DateTime.UtcNow;
 						settingsChanged = true;
 					}

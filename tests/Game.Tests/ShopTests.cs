@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -191,6 +192,20 @@ public class ShopTests : GameTest
 		Frames( 30 );
 		Assert.Equal( MenuController.MenuMode.Shop, MenuController.GetMode() );
 		Assert.Equal( 1, game.Stats.sessionAdsOpportunityCount );	// the gacha spin was offered
+
+		// The spin wins a 24-hour hire (quantity 0): the script runs on from the award to its end.
+		Tutorial tutorial = ((MenuMode_Shop)( (LogicControllerBase)typeof(MenuController).GetField( "logicController", BindingFlags.NonPublic | BindingFlags.Instance )
+			.GetValue( MenuController.Instance ) ).RawLogicMode( (int)MenuController.MenuMode.Shop )).tutorial;
+		while( tutorial.currentStage.action != Tutorial.TutorialAction.GachaAwardItem ) { tutorial.NextStage(); }
+		tutorial.carouselItemID = Shop.ItemID.Shrinker;
+		tutorial.gachaQuantity = 0;
+		MenuController.SetDialogMode( MenuController.MenuMode.None );
+		Frames( 60 );
+		Assert.Equal( 24, (int)Shop.Instance.FindBasketItemByID( Shop.ItemID.Shrinker ).lifetimeHours );
+		MenuController.SetDialogMode( MenuController.MenuMode.None );	// the come-back-tomorrow message
+		Frames( 2 );
+		Assert.False( tutorial.active );
+		Assert.False( game.GachaSpinAvailable() );
 	}
 
 	[Fact]
