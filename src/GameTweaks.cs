@@ -617,7 +617,7 @@ public class GameTweaks
 			break;
 		}
 
-		ZALVATIAAnalyticsManager.SetLogLevel(0);
+		ZALVATIAAnalyticsManager.SetLogLevel(logLevel);
 	}
 
 	/// <summary>
