@@ -125,7 +125,10 @@ public sealed class Background : GamePoolObject
             }
 
             // make the bounds local
-            baseBounds.center -= transform.position;
+            if (baseBoundsInitialised)
+            {
+                baseBounds.center -= transform.position;
+            }
         }
 
         // return world bounds

@@ -112,7 +112,8 @@ public sealed class KitPiece : GamePoolObject
             }
 
             // de-offset extremities
-            this.baseBounds.center -= this.transform.position;
+            if (this.baseBoundsInitialised)
+                this.baseBounds.center -= this.transform.position;
         }
 
         // update offset
