@@ -163,12 +163,9 @@ public class MenuMode_InviteDialog : MenuLogicMode
         }
     }
 
-    /// <summary>
-    /// Here result is set to 3 only when there is no delegate, unlike buttons 1 and 2, so a
-    /// delegate does not see 3 while it runs.
-    /// </summary>
     private void OnButton3_Release(UIControl control)
     {
+        result = 3;
         if (button3PressedDelegate != null)
         {
             if (button3PressedDelegate())
@@ -178,7 +175,6 @@ public class MenuMode_InviteDialog : MenuLogicMode
         }
         else
         {
-            result = 3;
             MenuController.SetDialogMode(prevMenuMode);
         }
     }
