@@ -210,8 +210,8 @@ public class MenuMode_Settings : MenuLogicMode
 		// the premium purchase instead of toggling ads.
 		if(gameSettings.Dummy == true)
 		{
-			UpdateButtonImageSpriteState(uiButtonAdsOn,  !gameSettings.AdsEnabled);
-			UpdateButtonImageSpriteState(uiButtonAdsOff,  gameSettings.AdsEnabled);
+			UpdateButtonImageSpriteState(uiButtonAdsOn,   gameSettings.AdsEnabled);
+			UpdateButtonImageSpriteState(uiButtonAdsOff, !gameSettings.AdsEnabled);
 		}
 		else
 		{
