@@ -95,7 +95,7 @@ public class ParticleController : MonoSingleton<ParticleController>
 
 	public void Initialise()
 	{
-		canEmit = true;
+		CanEmit = true;
 		if (enableTimers != null)
 		{
 			for (int i = 0; i < enableTimers.Count; i++)
