@@ -687,7 +687,7 @@ public sealed class Player : MonoBehaviour
 		
 		MonoSingletonAuto<Shop>.Instance.UpdateBasketOnDeath();
 
-		CommonDeathEffects(killedByObj, true);
+		CommonDeathEffects(killedByObj, setDeathStats);
 
         VFXPrefabInfo.VFXPrefabType vfx = VFXPrefabInfo.VFXPrefabType.GhostRise;
 
