@@ -848,6 +848,7 @@ public class MenuMode_Shop : MenuLogicMode {
 				}
 				else {
 					uiTextBlock.SingleLine = true;
+					uiTextBlock.FontScale = 1.0f;
 				}
 				uiTextBlock.Text = stockItem.noun;
 			}
@@ -862,6 +863,7 @@ public class MenuMode_Shop : MenuLogicMode {
 				}
 				else {
 					uiTextBlock.SingleLine = true;
+					uiTextBlock.FontScale = 1.0f;
 				}
 				uiTextBlock.Text = stockItem.noun;
 			}
