@@ -76,20 +76,18 @@ public static class ProjectGlobals
 		string lang = "en";
 		string country = "GB";
 
-		// Reads the device locale through Android's java.util.Locale. The language is lowercased
-		// and the country uppercased so they match the cases below. Elsewhere there is no Java,
-		// and the defaults above stand.
-		if(Application.platform == RuntimePlatform.Android)
-		{
-			AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale");
-			AndroidJavaObject defaultLocal = localeClass.CallStatic<AndroidJavaObject>("getDefault");
+	// Reads the device locale through Android's java.util.Locale. The language is lowercased and
+	// the country uppercased so they match the cases below. Elsewhere the defaults above stand.
+	if(Application.platform == RuntimePlatform.Android) {
+	AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale");
+	AndroidJavaObject defaultLocal = localeClass.CallStatic<AndroidJavaObject>("getDefault");
 
-			lang = defaultLocal.Call<string>("getLanguage");
-			country = defaultLocal.Call<string>("getCountry");
-
-			if(lang != null) lang = lang.ToLower();
-			if(country != null) country = country.ToUpper();
-		}
+	lang = defaultLocal.Call<string>("getLanguage");
+	country = defaultLocal.Call<string>("getCountry");
+	
+	if(lang != null) lang = lang.ToLower();
+	if(country != null) country = country.ToUpper();
+	}
 		
 		// work out what language we should use from that
 		language = LanguageType.American; // the default
