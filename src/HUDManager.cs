@@ -173,8 +173,7 @@ public class HUDManager : MonoBehaviour
         instance.hudElements.Add (HUDName,element);
         HUDObj.transform.parent = instance.transform;
 
-        // A missing HUD_ElementBase pauses the editor, but the Show call below still throws a null
-        // reference.
+        // A missing HUD_ElementBase pauses the editor, and the element is not kept.
         if (element.baseComponent == null)
         {
             Debug.LogError("Add HUD Element FAILED on " + HUDName);
@@ -182,6 +181,8 @@ public class HUDManager : MonoBehaviour
             Debug.LogError("Could be as simple as forgetting to add the HUD element base to the new prefab????");
             Debug.LogError("HUDData contains non-approved prefab?");            
             Debug.Break();
+            instance.hudElements.Remove(HUDName);
+            return false;
         }
 
         element.baseComponent.Show(bShow);

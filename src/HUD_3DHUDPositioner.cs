@@ -131,15 +131,15 @@ public class HUD_3DHUDPositioner : MonoBehaviour
 
     protected virtual void UpdateHUDScreenPosition()
     {
-        screenWidth = Screen.width;
-        screenHeight = Screen.height;
-
-        prevNormalisedPositionX = normalisedPositionX;
-        prevNormalisedPositionY = normalisedPositionY;
-        prevNormalisedScale = normalisedScale;
-			
         if (HUDCamera)
         {
+            screenWidth = Screen.width;
+            screenHeight = Screen.height;
+
+            prevNormalisedPositionX = normalisedPositionX;
+            prevNormalisedPositionY = normalisedPositionY;
+            prevNormalisedScale = normalisedScale;
+			
             // Places the element halfway between the clip planes so zOffset can move it either way
             // without clipping.
             float zDepth = ( HUDCamera.farClipPlane + HUDCamera.nearClipPlane ) / 2 + zOffset;
@@ -157,9 +157,9 @@ public class HUD_3DHUDPositioner : MonoBehaviour
 					
             // set new position based on normalised screen space
             newHUDWorldPosition.x = worldTopLeft.x + screenAspect.x * normalisedPositionX;
-            // Because screenAspect.y is negative and the origin is the top left,
-            // normalisedPositionY of 0 is the top edge and 1 is the bottom.
-            newHUDWorldPosition.y = worldTopLeft.y + screenAspect.y * normalisedPositionY;
+            // Because screenAspect.y is negative, counting up from the bottom edge makes
+            // normalisedPositionY of 0 the bottom edge and 1 the top.
+            newHUDWorldPosition.y = worldBottomRight.y - screenAspect.y * normalisedPositionY;
 
             newHUDWorldPosition.z = zDepth;
 			

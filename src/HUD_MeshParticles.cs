@@ -172,8 +172,8 @@ public sealed class HUD_MeshParticles : MonoBehaviour
                     EmmitLifeRatio = Math.Min(EmmitLifeRatio, 1f);
                 }
                 // Emits particles over the emit window, for example 10 particles halfway through
-                // gives round(4.5), which Unity rounds to 4.
-                chosenNumber = (int)Mathf.Round(NumberParticles * EmmitLifeRatio - 0.5f);
+                // gives 5, and all of them at the end of it.
+                chosenNumber = (int)Mathf.Floor(NumberParticles * EmmitLifeRatio);
             }
 
             if (chosenNumber > CurrentActiveParticles)
