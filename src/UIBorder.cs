@@ -319,8 +319,7 @@ public sealed class UIBorder : UIDecorator
 		{
 			x.Invalidate(InvalidateFlags.Layout | InvalidateFlags.Draw | InvalidateFlags.Samples);
 		});
-		// Fill, GenerateUV2, ImageMaterial and SetBorderFromSprite do not rebuild the material
-		// here; an ImageMaterial change takes effect only once something else recreates it.
+		// Fill, GenerateUV2 and SetBorderFromSprite do not rebuild the material here.
 		new PropertyChangedSubscriber<UIBorder>("Type").Do(delegate(UIBorder x)
 		{
 			x.CreateMaterial();
@@ -342,6 +341,10 @@ public sealed class UIBorder : UIDecorator
 			x.CreateMaterial();
 		});
 		new PropertyChangedSubscriber<UIBorder>("AtlasOverrideMaterialHD").Do(delegate(UIBorder x)
+		{
+			x.CreateMaterial();
+		});
+		new PropertyChangedSubscriber<UIBorder>("ImageMaterial").Do(delegate(UIBorder x)
 		{
 			x.CreateMaterial();
 		});

@@ -146,8 +146,8 @@ public sealed class UIImage : UIElement
 	}
 	
 	/// <summary>
-	/// Clearing the material drops the cached copy so BuildMesh stops applying the previous tint
-	/// copy. The copy is not destroyed here, only released.
+	/// Clearing the material destroys the cached copy so BuildMesh stops applying the previous
+	/// tint copy.
 	/// </summary>
 	public Material ImageMaterial
 	{
@@ -158,8 +158,9 @@ public sealed class UIImage : UIElement
 			{
 				imageMaterial = value;
 
-				if (imageMaterial == null)
+				if (imageMaterial == null && material)
 				{
+					GameObject.Destroy(material);
 					material = null;
 				}
 
@@ -510,7 +511,7 @@ public sealed class UIImage : UIElement
 				
 				ApplyFill(ref imageVertsSnapshot, ref imageUVsSnapShot);
 				
-				if (fillType == FillDirectionType.Radial)
+				if (fillType == FillDirectionType.Radial || fillType == FillDirectionType.RadialReverse)
 				{
 					UIClipper.ClipVerticesNonQuad(imageVertsSnapshot, imageUVsSnapShot, renderRect, imageUVsRect, clippingPoly, out renderedVerts, out renderedUVs, out renderedTris);
 				}
@@ -571,10 +572,14 @@ public sealed class UIImage : UIElement
 		
 		if (sharedMat)
 		{
-			// The copy is recreated only when the source material's name changes. Different
-			// materials that share a name reuse the old copy.
+			// The copy is recreated only when the source material's name changes, and the old copy
+			// is destroyed. Different materials that share a name reuse the old copy.
 			if (material == null || material.name != sharedMat.name)
 			{
+				if (material)
+				{
+					GameObject.Destroy(material);
+				}
 				material = new Material(sharedMat);
 				// The copy turns vertex colour off, so the tint comes only from _TintColor.
 				List<string> shaderKeywordList = new List<string>(material.shaderKeywords);

@@ -20,8 +20,8 @@ public sealed class UIScrollViewer : UIControl
         });
         new PropertyChangedSubscriber<UIScrollViewer>("Atlas").Do((UIScrollViewer x) =>
         {
-            // Atlas and sprite name changes only alter bar thickness and art, so they trigger a
-            // re-read of sprite sizes rather than a new measure.
+            // Atlas and sprite name changes alter bar thickness and art, so they trigger a re-read
+            // of sprite sizes, which also invalidates the layout.
             x.RecalculateScrollBarSizes();
         });
         new PropertyChangedSubscriber<UIScrollViewer>("VerticalBackground").Do((UIScrollViewer x) =>
@@ -265,8 +265,8 @@ public sealed class UIScrollViewer : UIControl
             horizontalScrollBarHeight = Mathf.Max(horizontalBackgroundHeight, horizontalSliderHeight);
         }
 
-        // Only render is invalidated here; layout picks up the new thickness on the next measure.
-        Invalidate(InvalidateFlags.Render);
+        // The thickness takes space from the child, so layout is redone as well as the render.
+        Invalidate(InvalidateFlags.Measure | InvalidateFlags.Arrange | InvalidateFlags.Render);
     }
 
     protected void InvalidateScrollPosition()
@@ -619,6 +619,7 @@ public sealed class UIScrollViewer : UIControl
             }
 
             //Vertical OSd
+            spriteInfo = atlas.GetNamedSpriteInfo(verticalSlider);
             spriteUVs = atlas.GetNamedSpriteUVs(verticalSlider);
             if (spriteUVs != null)
             {
@@ -683,6 +684,7 @@ public sealed class UIScrollViewer : UIControl
             }
 
             //Horizontal OSd
+            spriteInfo = atlas.GetNamedSpriteInfo(horizontalSlider);
             spriteUVs = atlas.GetNamedSpriteUVs(horizontalSlider);
             if (spriteUVs != null)
             {

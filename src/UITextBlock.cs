@@ -186,9 +186,9 @@ public class UITextBlock : UIElement
 			{
 				this.fontSecondaryColour = value;
 				MeshRenderer component = base.GetComponent<MeshRenderer>();
-				if (component && component.sharedMaterial)
+				if (component && component.sharedMaterial && component.sharedMaterial.HasProperty("_OutlineColor"))
 				{
-					component.sharedMaterial.color = this.fontSecondaryColour;
+					component.sharedMaterial.SetColor("_OutlineColor", this.fontSecondaryColour);
 				}
 				base.NotifyPropertyChanged("FontSecondaryColour");
 			}
@@ -207,9 +207,9 @@ public class UITextBlock : UIElement
 			{
 				this.fontTertiaryColour = value;
 				MeshRenderer component = base.GetComponent<MeshRenderer>();
-				if (component && component.sharedMaterial)
+				if (component && component.sharedMaterial && component.sharedMaterial.HasProperty("_OutlineColor"))
 				{
-					component.sharedMaterial.color = this.fontTertiaryColour;
+					component.sharedMaterial.SetColor("_ShadowColor", this.fontTertiaryColour);
 				}
 				base.NotifyPropertyChanged("FontTertiaryColour");
 			}
@@ -427,7 +427,7 @@ public class UITextBlock : UIElement
 	/// <summary>
 	/// Creates the mesh, filter, renderer and a per-instance copy of the font material, then pulls
 	/// localized text. Without a font only the text steps run. Safe to call repeatedly: components
-	/// are reused, but a new material is made each time.
+	/// are reused, and a new material replaces the old one each time.
 	/// </summary>
 	public void Initialise()
 	{
@@ -469,7 +469,11 @@ public class UITextBlock : UIElement
 					uifont.Init(MonoSingletonAuto<UIManager>.Instance.Definition);
 				}
 				// A copy is used so colour changes on this block do not affect other blocks
-				// sharing the font.
+				// sharing the font; the copy made by an earlier call is destroyed.
+				if (this.sharedMaterial)
+				{
+					UnityEngine.Object.Destroy(this.sharedMaterial);
+				}
 				this.sharedMaterial = new Material(uifont.FontMaterial);
 				this.meshRenderer.sharedMaterial = this.sharedMaterial;
 				this.meshRenderer.sharedMaterial.shaderKeywords = uifont.FontMaterial.shaderKeywords;
@@ -801,7 +805,7 @@ public class UITextBlock : UIElement
 							lineTextBlock.FontTertiaryColour = this.FontTertiaryColour;
 							lineTextBlock.FontScale = this.FontScale;
 							lineTextBlock.FontSpacing = this.FontSpacing;
-							if (info.endIndex > info.startIndex)
+							if (info.endIndex >= info.startIndex)
 							{
 								lineTextBlock.Text = this.text.Substring(info.startIndex, info.endIndex + 1 - info.startIndex);
 							}

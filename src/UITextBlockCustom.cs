@@ -35,19 +35,19 @@ public sealed class UITextBlockCustom : UITextBlock
     }
 
     /// <summary>
-    /// This runs every frame and compounds: with a scalar of 2 the scale halves each frame, not
-    /// just once.
+    /// This runs every frame and divides the element's own scale by the definition scalar, so a
+    /// scalar of 2 halves it once, not again on every frame.
     /// </summary>
     private void Update()
     {
         if (scaleRetinaUpdates)
         {
-            transform.localScale *= 1 / MonoSingletonAuto<UIManager>.Instance.DefinitionScalar;
+            transform.localScale = new Vector3( Scale.x, Scale.y, 1 ) / MonoSingletonAuto<UIManager>.Instance.DefinitionScalar;
         }
     }
 
     /// <summary>
-    /// Resets the scale on each enable, undoing any compounding from Update.
+    /// Resets the scale on each enable.
     /// </summary>
     public void OnEnable()
     {

@@ -52,6 +52,45 @@ public class UITests : GameTest
 		text.Visibility = UIElement.VisibilityType.Collapsed;
 		Frames( 1 );
 		Assert.Equal( new Rect( 0f, 0f, 50f, 30f ), UIUtility.CalculateRenderRect( border ) );
+
+		// A decomposed text gives each wrapped line its own block, a one-letter line too.
+		UITextBlock lines = Make<UITextBlock>( "Lines", t => { t.FontStyle = style; t.Decompose = true; t.Width = 30f; t.Text = "ABC A"; }, stack.transform );
+		Frames( 1 );
+		Assert.Equal( new[] { "ABC", "A" }, lines.GetComponentInChildren<UIStackPanel>().Children.ConvertAll( c => ( (UITextBlock)c ).Text ) );
+
+		// A border drawn with a material takes a new image material at once.
+		border.Type = UIBorder.BorderType.Material;
+		border.ImageMaterial = new Material( (Shader)null ) { name = "Wood" };
+		Frames( 1 );
+		border.ImageMaterial = new Material( (Shader)null ) { name = "Stone" };
+		Frames( 1 );
+		Assert.Equal( "Stone", border.GetComponent<MeshRenderer>().sharedMaterial.name );
+		Assert.DoesNotContain( "Error: ", Log.ToString() );
+	}
+
+	// A scroll bar's thumb is sliced by its own sprite's border, and a clipped radial fill, a
+	// reversed one too, is cut slice by slice, so it keeps its notch.
+	[Fact]
+	public void BarsAndClippedFillsKeepTheirSpriteShapes() {
+		UIAtlas atlas = Atlas();
+		UIRoot root = Make<UIRoot>( "Menu" );
+		UIScrollViewer list = Make<UIScrollViewer>( "List", s => { s.Width = 100f; s.Height = 100f; s.Atlas = atlas; s.VerticalBackground = "Image"; s.VerticalSlider = "Frame"; }, root.transform );
+		Make<UIImage>( "Content", i => { i.Width = 60f; i.Height = 400f; }, list.transform );
+		UIButton clip = Button( "Clip", root );
+		clip.ClipContents = true;
+		clip.ClipBorder.bottom = 42;
+		UIImage fill = Make<UIImage>( "Fill", i => { i.Type = UIImage.ImageType.Atlas; i.Atlas = atlas; i.AtlasSprite = "Image"; i.HorizontalAlignment = UIElement.HorizontalAlignmentType.Left; i.VerticalAlignment = UIElement.VerticalAlignmentType.Top; i.Width = 40f; i.Height = 20f; i.FillType = UIElement.FillDirectionType.RadialReverse; i.FillAmount = 0.875f; }, clip.transform );
+		Frames( 1 );
+		Mesh bars = list.GetComponent<MeshFilter>().mesh;
+		Assert.Equal( new[] { 60f, 80f, 85f, 95f, 100f }, new SortedSet<float>( System.Array.ConvertAll( bars.vertices, v => v.x ) ) );
+		// The top 8 rows of a 40x20 fill short of one eighth: 320 less a notch of 96.
+		Mesh mesh = fill.GetComponent<MeshFilter>().mesh;
+		float area = 0f;
+		for( int i = 0; i < mesh.triangles.Length; i += 3 ) {
+			Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];
+			area += Mathf.Abs( ( b.x - a.x ) * ( c.y - a.y ) - ( b.y - a.y ) * ( c.x - a.x ) ) / 2f;
+		}
+		Assert.Equal( 224f, area, 0.01f );
 		Assert.DoesNotContain( "Error: ", Log.ToString() );
 	}
 
