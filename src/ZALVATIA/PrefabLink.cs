@@ -489,13 +489,21 @@ namespace ZALVATIA {
 				}
 				// An extra object whose target cannot be resolved keeps its old parent, or is
 				// never created.
-				prefabGameObjectInfo.activeGameObject.transform.parent = parentTransform;
+				Transform activeTransform = prefabGameObjectInfo.activeGameObject.transform;
+				Transform sourceTransform = prefabGameObjectInfo.gameObject.transform;
+				activeTransform.parent = parentTransform;
+				// Parenting keeps the world place, so the source's place is set again relative
+				// to the target.
+				activeTransform.localPosition = sourceTransform.localPosition;
+				activeTransform.localRotation = sourceTransform.localRotation;
+				activeTransform.localScale = sourceTransform.localScale;
 			}
 		}
 
 		/// <summary>
 		/// Field and property entries must be sorted by componentIndex. Both indexes advance across
-		/// the component loop, and each inner loop stops at the first entry for another component.
+		/// the component loop; each inner loop passes over entries left by an earlier component and
+		/// stops at the first entry for a later one.
 		/// </summary>
 		private void ApplyModifications() {
 			for (int i = 0, count = prefabComponentInfo.Length; i < count; i++)
@@ -538,14 +546,15 @@ namespace ZALVATIA {
 				PrefabComponentInfo currentComponentInfo = prefabComponentInfo[i];
 				// Resolve component
 				Component component = GetComponentFromPrefabInfo(currentComponentInfo, transformDictionary);
-				// When a component cannot be resolved, its field and property entries are not
-				// skipped; the next component's inner loop stops on them at once and never applies
-				// them.
+				// When a component cannot be resolved, its field and property entries are passed
+				// over by the next component's inner loops.
 				if (!component)
 					continue;
 				// Modify component properties.
 				for (; fieldIndex < componentFieldInfo.Length; fieldIndex++) {
 					ComponentFieldInfo currentFieldInfo = componentFieldInfo[fieldIndex];
+					if (currentFieldInfo.componentIndex < i)
+						continue;
 					if (currentFieldInfo.componentIndex != i)
 						break;
 					// Walk the property path to the end node. 
@@ -554,6 +563,9 @@ namespace ZALVATIA {
 					int splitIndex = 0;
 					int propertyPathLength = propertyPath.Length;
 					object parentPropertyObject = component;
+					// The objects and fields walked through, to write a struct copy back to its owner.
+					List<object> parentObjects = new List<object>();
+					List<FieldInfo> parentFields = new List<FieldInfo>();
 					// Fields are looked up on the stored type rather than the runtime type, and
 					// are case sensitive, unlike the property walk below.
 					System.Type parentPropertyObjectType = GetAssemblyType(currentComponentInfo.typeReference).assemblyType;
@@ -570,25 +582,33 @@ namespace ZALVATIA {
 							// Check for END property node traversal. ie: No subnodes remain unprocessed.
 							if (splitIndex == propertyPathLength) {
 								object propertyValue = ConvertToValueObject(parentPropertyObjectType, currentFieldInfo.valueData, culture);
-								if (propertyValue != null)
+								if (propertyValue != null) {
 									fieldInfo.SetValue(parentPropertyObject, propertyValue);
+									// A struct value taken on the way is a boxed copy, so each one is
+									// written back to its owner up to the first class.
+									for (int j = parentObjects.Count - 1; j >= 0 && parentPropertyObject is ValueType; j--) {
+										parentFields[j].SetValue(parentObjects[j], parentPropertyObject);
+										parentPropertyObject = parentObjects[j];
+									}
+								}
 								break;
 							}
-							// Setting a field of a struct value taken here changes only a boxed
-							// copy, so nested struct paths in this loop do not write back.
+							parentObjects.Add(parentPropertyObject);
+							parentFields.Add(fieldInfo);
 							parentPropertyObject = fieldInfo.GetValue(parentPropertyObject);
 						}
 					} catch (System.Exception exp) {
 						DebugLog.Error("PrefabLink Exception: " + exp.ToString());
 						// After an exception the rest of this component's field entries are
-						// skipped; fieldIndex stays on the failing entry, so the next component's
-						// loop breaks on it as well.
+						// skipped; the next component's loop passes over them.
 						break;
 					}
 				}
 				// Modify component object properties.
 				for (; propertyIndex < componentPropertyInfo.Length; propertyIndex++) {
 					ComponentPropertyInfo currentComponentPropertyInfo = componentPropertyInfo[propertyIndex];
+					if (currentComponentPropertyInfo.componentIndex < i)
+						continue;
 					if (currentComponentPropertyInfo.componentIndex != i)
 						break;
 					PropertyInfo parentPropertyInfo = null;
@@ -740,8 +760,11 @@ namespace ZALVATIA {
 			}
 		}
 
+		/// <summary>
+		/// Awake releases the list of extra objects, so after it none are reported.
+		/// </summary>
 		public bool ContainsGameObject(GameObject go) {
-			return Array.FindIndex<PrefabGameObjectInfo>(prefabGameObjectInfo, x => x.activeGameObject == go) < 0 ? false : true;
+			return prefabGameObjectInfo != null && Array.FindIndex<PrefabGameObjectInfo>(prefabGameObjectInfo, x => x.activeGameObject == go) >= 0;
 		}
 		#endregion
 		#region String Pool
