@@ -356,13 +356,13 @@ namespace ZALVATIA {
 					long combinedHash = ((long)prefabLinkHash << 32);
 					long id = combinedHash + prefabGuid;
 					// On a cache miss the whole child hierarchy is scanned once; later lookups for
-					// the same link hit the cache. When names repeat, the last match wins.
+					// the same link hit the cache. When names repeat, the first match wins.
 					if (transformDictionary.TryGetValue(id, out modelTransform) == false) {
 						Transform[] transforms = decendantPrefabLink.PrefabInstance.GetComponentsInChildren<Transform>(true);
 						for (int i = 0, count = transforms.Length; i < count; i++) {
 							Transform currentTransform = transforms[i];
 							int hashCode = currentTransform.name.GetHashCode();
-							if (hashCode == prefabGuid)
+							if (hashCode == prefabGuid && modelTransform == null)
 								modelTransform = currentTransform;
 							id = combinedHash + hashCode;
 							if (transformDictionary.ContainsKey(id) == false)
@@ -678,13 +678,13 @@ namespace ZALVATIA {
 														// Resizing to a smaller length truncates the array.
 														// New slots get an instance from a public
 														// parameterless constructor, unless the element type
-														// derives directly from UnityEngine.Object.
+														// is a UnityEngine.Object.
 														int valueToAddCount = (int)arrayValue;
 														System.Type elementType = parentArray.GetType().GetElementType();
 														Array newArray = Array.CreateInstance(elementType, valueToAddCount);
 														Array.Copy(parentArray, newArray, Math.Min(parentArray.Length, newArray.Length));
 														// Deal with Initialising the default values of newly instantiated elements.
-														if (elementType.BaseType != typeof(UnityEngine.Object)) {
+														if (!typeof(UnityEngine.Object).IsAssignableFrom(elementType)) {
 															System.Reflection.ConstructorInfo elementConstructorInfo = elementType.GetConstructor(new System.Type[] { } );
 															if (elementConstructorInfo != null) {
 																for (int j = parentArray.Length, count = newArray.Length; j < count; j++)
@@ -727,28 +727,41 @@ namespace ZALVATIA {
 										System.Collections.IEnumerable parentList = parentPropertyObject as System.Collections.IEnumerable;
 										System.Collections.IEnumerator listEnumerator = parentList.GetEnumerator();
 										// Moves the enumerator index+1 times, so index 0 lands on
-										// the first element.
+										// the first element; past the end nothing is current.
+										int elementIndex = arrayIndex;
+										bool inRange = true;
 										while (arrayIndex-- >= 0) {
-											listEnumerator.MoveNext();
+											inRange = listEnumerator.MoveNext();
 										}
-										// Past the end, a new element is built but is not added to
-										// the collection.
-										if (listEnumerator.Current == null) {
+										// Past the end, or on a null element, a new element is built
+										// and stored at the index, the list growing with nulls to it.
+										if (!inRange || listEnumerator.Current == null) {
 											// {SPECIALCASE} Add an element to a list
-											System.Type listEleType = parentPropertyObject.GetType().GetElementType();
+											System.Type listEleType = parentPropertyObject.GetType().GetElementType() ?? parentPropertyObject.GetType().GetGenericArguments()[0];
 											System.Reflection.ConstructorInfo elementConstructorInfo = listEleType.GetConstructor(new System.Type[] { } );
-											if (elementConstructorInfo != null)
-												parentPropertyObject = elementConstructorInfo.Invoke(new object[] {});
+											if (elementConstructorInfo != null) {
+												System.Collections.IList list = (System.Collections.IList)parentPropertyObject;
+												while (list.Count <= elementIndex)
+													list.Add(null);
+												list[elementIndex] = elementConstructorInfo.Invoke(new object[] {});
+												parentPropertyObject = list[elementIndex];
+											}
 										} else {
 											parentPropertyObject = listEnumerator.Current;
 										}
 										parentPropertyObjectType = parentPropertyObject.GetType();
 										parentFieldInfo = null;
+										parentPropertyInfo = null;
 									} else {
+										// The nearest holder is the one written back to.
+										parentPropertyInfo = null;
 										parentFieldInfo = fieldInfo;
 										parentFieldOwner = parentPropertyObject;
 										parentPropertyObject = fieldInfo.GetValue(parentPropertyObject);
 									}
+								} else {
+									// A read-only property or an unknown name ends the walk.
+									break;
 								}
 							}
 						} catch (System.Exception exp) {
