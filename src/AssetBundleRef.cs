@@ -85,14 +85,14 @@ public sealed class AssetBundleRef : IAssetBundleRef
 		if (loaded == false) {
 			if (asyncLoad) {
 				if (isRemote) {
-					MonoSingletonAuto<AssetManager>.Instance.StartCoroutine(this.BundleLoaderFileAsync());
+					AssetManager.Instance.StartCoroutine(this.BundleLoaderFileAsync());
 				}
 				else {
-					MonoSingletonAuto<AssetManager>.Instance.StartCoroutine(this.BundleLoaderWWW());
+					AssetManager.Instance.StartCoroutine(this.BundleLoaderWWW());
 				}
 			}
 			else {
-				MonoSingletonAuto<AssetManager>.Instance.StartCoroutine(this.BundleLoaderFile());
+				AssetManager.Instance.StartCoroutine(this.BundleLoaderFile());
 			}
 		}
 	}
@@ -103,7 +103,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
 		bool isRemote = false;
 		
 		string bundlePath = name;
-		ZALVATIA.AssetInfo info = MonoSingletonAuto<AssetManager>.Instance.FindAssetInfoByBundle(name);
+		ZALVATIA.AssetInfo info = AssetManager.Instance.FindAssetInfoByBundle(name);
 		if (info != null) {
 			isCompressed = info.compressedAsset;
 			isRemote = info.localAsset == false ? true : false;
@@ -168,10 +168,10 @@ public sealed class AssetBundleRef : IAssetBundleRef
 		loading = true;
 
 		// make sure we only have a limited number of www requests allowed at any one time
-		while (MonoSingletonAuto<AssetManager>.Instance.streamingWWWBundleCount > 0) {
+		while (AssetManager.Instance.streamingWWWBundleCount > 0) {
 			yield return Core.WaitForEndOfFrame;
 		}
-		MonoSingletonAuto<AssetManager>.Instance.streamingWWWBundleCount++;
+		AssetManager.Instance.streamingWWWBundleCount++;
 
 		string bundlePath = TargetBundleURL() + "/" + bundleName;
 
@@ -205,7 +205,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
         if ( AssetManager.CanLog(AssetManager.LogLevel.Verbose)) {
 		    DebugLog.Debug ("Bundle : {" + bundlePath + "} loaded");
 	    }
-		MonoSingletonAuto<AssetManager>.Instance.streamingWWWBundleCount--;
+		AssetManager.Instance.streamingWWWBundleCount--;
 	}
 	
 	/// <summary>
@@ -214,7 +214,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
 	/// <returns></returns>
 	IEnumerator BundleLoaderFile() {
 		// just call the www bundle loader
-		yield return MonoSingletonAuto<AssetManager>.Instance.StartCoroutine(this.BundleLoaderWWW());
+		yield return AssetManager.Instance.StartCoroutine(this.BundleLoaderWWW());
 	}
 	
 	IEnumerator BundleLoaderFileAsync() {
