@@ -110,7 +110,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
 			bundlePath = info.bundlePath;
 		}
 		else {
-			if (String.Compare (name , "RUNTIME CREATED") != 0) {
+			if (String.Compare (name , AssetManager.runtimeCreatedAssetName) != 0) {
 				UnityEngine.Debug.LogError("Failed to find ANY assetInfo for bundle : " + name + ". Is your filelist up to date?");
 			}
 		}
