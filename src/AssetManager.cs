@@ -221,7 +221,6 @@ public sealed class AssetRef
 
 
 
-#line hidden
 /// <summary>
 /// A named set of assets that fires OnLoadedCallback once every name has reported loaded.
 /// </summary>
@@ -401,7 +400,6 @@ public sealed class AssetBlob
 
 
 
-#line hidden
 /// <summary>
 /// Singleton that owns every asset and bundle handle, keyed by path, and routes load completions to
 /// their callbacks.
