@@ -609,8 +609,7 @@ public sealed class AssetManager : MonoSingletonAuto<AssetManager>
 			fileList = FindFilelistObject();
 		}
 
-		AssetInfo info = fileList.FindAsset(asset);
-		return info;
+		return fileList.FindAsset(asset);
 	}
 	public AssetInfo FindAssetInfoByBundle(string asset)
 	{
@@ -619,8 +618,7 @@ public sealed class AssetManager : MonoSingletonAuto<AssetManager>
 			fileList = FindFilelistObject();
 		}
 
-		AssetInfo info = fileList.FindAssetInfoByBundle(asset);
-		return info;
+		return fileList.FindAssetInfoByBundle(asset);
 	}
 
 	public static int GetNumAssets()
