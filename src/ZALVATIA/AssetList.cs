@@ -116,8 +116,7 @@ namespace ZALVATIA
 		
 		public static AssetList DeSerialize(string jsonString)
 		{
-			AssetList list = (AssetList)JsonMapper.ToObject<ZALVATIA.AssetList>(jsonString);
-			return list;
+			return JsonMapper.ToObject<ZALVATIA.AssetList>(jsonString);
 		}
 		
 		public void BuildAssetMaps()
