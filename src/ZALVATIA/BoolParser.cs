@@ -61,13 +61,11 @@ namespace ZALVATIA {
     /// True for null and for any text not accepted as true, not only "false".
     /// </summary>
     internal static bool IsFalse(string value) {
-      var v = Parse(value);
-      return !v;
+      return !Parse(value);
     }
 
     internal static bool IsTrue(string value) {
-      var v = Parse(value);
-      return v;
+      return Parse(value);
     }
   }//end BoolParser
 }
