@@ -34,7 +34,7 @@ namespace ZALVATIA {
           } else if (char.IsWhiteSpace(c)) {
             break;
           }
-          rtn = rtn | (c << (j & 31));
+          rtn = rtn | (c << j);
           j -= 8;
           i++;
         }
