@@ -106,7 +106,7 @@ public sealed class AssetBundleRef : IAssetBundleRef
 		ZALVATIA.AssetInfo info = AssetManager.Instance.FindAssetInfoByBundle(name);
 		if (info != null) {
 			isCompressed = info.compressedAsset;
-			isRemote = info.localAsset == false ? true : false;
+			isRemote = !info.localAsset;
 			bundlePath = info.bundlePath;
 		}
 		else {

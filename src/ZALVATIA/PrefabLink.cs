@@ -902,7 +902,7 @@ namespace ZALVATIA {
 			if (valueType == typeof(int))
 				return propertyValue;
 			if (valueType == typeof(bool))
-				return propertyValue == 0 ? false : true;
+				return propertyValue != 0;
 			if (valueType == typeof(string)) {
 				int byteCount = System.BitConverter.ToInt16(dataStream, propertyValue);
 				string stringValue = byteCount > 0 ? System.Text.Encoding.UTF8.GetString(dataStream, propertyValue + 2, byteCount) : string.Empty;
