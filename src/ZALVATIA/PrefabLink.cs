@@ -264,7 +264,7 @@ namespace ZALVATIA {
 			if (prefabLinkChild.PrefabInstance == null)
 				return 0;
 			// Compute a unique hash for gameobject based on the file Id and the prefab Guid.
-			uint hash = ZALVATIA.PrefabLink.prefabLinkHashSeed;
+			uint hash = prefabLinkHashSeed;
 			int byteCount = 0;
 			// The root's own hash is seeded-only for current data: with version 6 and the root
 			// link, the loop is skipped and only the seed is finalised with a byte count of 0.
