@@ -8,9 +8,9 @@ public class MenuLogicMode : LogicMode
     public override void Begin(int prevMode)
     {
         base.Begin(prevMode);
-        // Mode 1 is never stored as the previous menu, so prevMenuMode keeps the last menu entered
-        // from any other mode.
-        if (prevMode != 1)
+        // The debug mode is never stored as the previous menu, so prevMenuMode keeps the last menu
+        // entered from any other mode.
+        if (prevMode != (int)MenuController.MenuMode.Debug)
             prevMenuMode = (MenuController.MenuMode)prevMode;
     }
 

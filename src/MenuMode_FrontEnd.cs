@@ -51,10 +51,10 @@ public class MenuMode_FrontEnd : MenuLogicMode
         GameSettings settings = MonoSingleton<GameController>.Instance.Settings;
         GameTweaks tweaks = MonoSingleton<GameController>.Instance.Tweaks;
 
-        // Coming back from mode 4 keeps the current animated pearl value, so the counter rolls on
-        // from where it was. Any other entry resets it to the stored total, and the next
+        // Coming back from the main game keeps the current animated pearl value, so the counter
+        // rolls on from where it was. Any other entry resets it to the stored total, and the next
         // UpdatePearls() then has no gap to animate.
-        if (prevMode != 4)
+        if (prevMode != (int)MenuController.MenuMode.MainGame)
         {
 	        pearlCountDisplayed = -1f;
 			pearlCountCurrent = (int)stats.totalScore;
