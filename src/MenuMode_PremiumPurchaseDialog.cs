@@ -27,9 +27,9 @@ public class MenuMode_PremiumPurchaseDialog : MenuLogicMode
 		GameTweaks tweaks = MonoSingleton<GameController>.Instance.Tweaks;
 
 		// Perks text
-		string prefix, postfix, cashAmount;
+		string currencyIso, currencySymbol, cashAmount;
 		float cashAmountValue;
-		MonoSingleton<MenuController>.Instance.GetPurchaseInfo(tweaks.openShopSku, out prefix, out postfix, out cashAmountValue, out cashAmount);
+		MonoSingleton<MenuController>.Instance.GetPurchaseInfo(tweaks.openShopSku, out currencyIso, out currencySymbol, out cashAmountValue, out cashAmount);
 		UITextBlock title = Helper.FindInChildren<UITextBlock>(uiRoot, "1TextBlock");
 		UITextBlock subtitle = Helper.FindInChildren<UITextBlock>(uiRoot, "2TextBlock");
 		UITextBlock perk1 = Helper.FindInChildren<UITextBlock>(uiRoot, "3TextBlock");

@@ -782,11 +782,11 @@ public class MenuMode_Shop : MenuLogicMode {
 
 		string costString;
 		if (stockItem.iapSku.Length > 0) {
-		    string title;
-		    string description;
+		    string currencyIso;
+		    string currencySymbol;
 		    float price;
 		    string priceString;
-		    MonoSingleton<MenuController>.Instance.GetPurchaseInfo(stockItem.iapSku, out title, out description, out price, out priceString);
+		    MonoSingleton<MenuController>.Instance.GetPurchaseInfo(stockItem.iapSku, out currencyIso, out currencySymbol, out price, out priceString);
 		    costString = priceString;
 		}
 		else {
