@@ -426,10 +426,10 @@ public class MenuMode_FrontEnd : MenuLogicMode
                     // Find message text
 					Shop.ItemID itemId;
 					int itemQty;
-					int itemAmount;
+					int itemIndex;
                     // The reward item is looked up, but the message used here is the one without a
                     // reward, so those values are not used.
-                    Shop.StockItem item = MonoSingleton<MenuController>.Instance.GetInviteRewardItem(false, out itemId, out itemQty, out itemAmount);
+                    Shop.StockItem item = MonoSingleton<MenuController>.Instance.GetInviteRewardItem(false, out itemId, out itemQty, out itemIndex);
 					string delText = string.Format(TextManager.Msg("InviteMessage_DeliveryMethodWithoutReward"));
 
 			        MonoSingleton<MenuController>.Instance.ActivateInviteDialog(delText,
@@ -585,8 +585,8 @@ public class MenuMode_FrontEnd : MenuLogicMode
 
 		Shop.ItemID itemId;
 		int itemQty;
-		int itemAmount;
-        Shop.StockItem rewardItem = MonoSingleton<MenuController>.Instance.GetInviteRewardItem(true, out itemId, out itemQty, out itemAmount);
+		int itemIndex;
+        Shop.StockItem rewardItem = MonoSingleton<MenuController>.Instance.GetInviteRewardItem(true, out itemId, out itemQty, out itemIndex);
         // If there is no reward item, invitorRewards is not cleared. It stays above 0, so
         // UpdateSquarkMode queues InviteRewards again on the next frame.
         if (rewardItem == null)
@@ -595,12 +595,12 @@ public class MenuMode_FrontEnd : MenuLogicMode
 		int newItemCount = (invitorDirection) ? stats.invitorRewards : stats.inviteeRewards;
 		// The granted quantity is the per-invite quantity times the pending count, e.g. 3 per
 		// invite and 2 invites give 6.
-		int newMoney = itemQty * newItemCount;
+		int rewardQuantity = itemQty * newItemCount;
 
 		string text;
-		if (newMoney > 0)
+		if (rewardQuantity > 0)
 		{
-			text = string.Format(TextManager.Msg("InviteMessage_InviteCompletedWithReward"), newMoney, rewardItem.nounPhrase);
+			text = string.Format(TextManager.Msg("InviteMessage_InviteCompletedWithReward"), rewardQuantity, rewardItem.nounPhrase);
 			MonoSingleton<GameController>.Instance.OnInviteReceiveReward("facebook");
 		}
 		else
@@ -614,7 +614,7 @@ public class MenuMode_FrontEnd : MenuLogicMode
 
 		// The reward is granted after the dialog opens. The counter is cleared afterwards, so the
 		// reward is not repeated on later frames.
-		MonoSingleton<MenuController>.Instance.BuyAndEquipItem(Shop.BuyType.FreeHireSingleUse, rewardItem, itemAmount, newMoney, true);
+		MonoSingleton<MenuController>.Instance.BuyAndEquipItem(Shop.BuyType.FreeHireSingleUse, rewardItem, itemIndex, rewardQuantity, true);
 
 		if (invitorDirection)
 		{
@@ -669,7 +669,6 @@ public class MenuMode_FrontEnd : MenuLogicMode
     {
 		int itemIndex = MonoSingletonAuto<Shop>.Instance.FindStockItemIndexByID(Shop.ItemID.HitHelmet);
 		Shop.StockItem item = MonoSingletonAuto<Shop>.Instance.GetStockItem(itemIndex);
-        // Here the stock index is passed in the slot where the invite reward passes itemAmount.
         MonoSingleton<MenuController>.Instance.BuyAndEquipItem(Shop.BuyType.FreeHireSingleUse, item, itemIndex, 1, true);
     	return true;
     }
