@@ -99,10 +99,10 @@ public class MenuMode_MainGame : MenuLogicMode
 
 				// The shown best is the larger of this run's score and the stored hi score, e.g.
 				// score 1200 with hiScore 900 shows 1200 for both.
-				int totalScore	= Mathf.Max((int)playerStats.score, (int)playerStats.hiScore);
+				int bestScore	= Mathf.Max((int)playerStats.score, (int)playerStats.hiScore);
 
 				uiTextDeadScoreValue.Text		= finalScore.ToString();
-				uiTextDeadHiScoreValue.Text	= totalScore.ToString();
+				uiTextDeadHiScoreValue.Text	= bestScore.ToString();
 
 				deathScore.gameObject.SetActive(isPlayerDead);
 			}
