@@ -703,11 +703,11 @@ public class MenuMode_Shop : MenuLogicMode {
 		PlayerStats playerStats = MonoSingleton<GameController>.Instance.Stats;
 		// When the total changes, the display counts from its current value to the new one in
 		// pearlCountMaxTime. For example, 100 to 200 over 0.5 s gives a rate of 200 per second.
-		float t = (int)playerStats.totalScore;
-		if (pearlCountTarget != t) {
-			pearlCountStepRate = (t - pearlCountCurrent) / pearlCountMaxTime;
+		float newPearlCount = (int)playerStats.totalScore;
+		if (pearlCountTarget != newPearlCount) {
+			pearlCountStepRate = (newPearlCount - pearlCountCurrent) / pearlCountMaxTime;
 			pearlCountTimer = pearlCountMaxTime;
-			pearlCountTarget = t;
+			pearlCountTarget = newPearlCount;
 		}
 
 		// update current value by count...
@@ -727,8 +727,8 @@ public class MenuMode_Shop : MenuLogicMode {
 		if ((pearlCountCurrent != pearlCountDisplayed) && (uiGridPearlTotal != null)) {
 			UITextBlock element = Helper.FindInChildren<UITextBlock>(uiGridPearlTotal, "TextBlock");
 			if (element != null) {
-				int score = (int)pearlCountCurrent;
-				element.Text = score.ToString();
+				int displayPearlCount = (int)pearlCountCurrent;
+				element.Text = displayPearlCount.ToString();
 				pearlCountDisplayed = pearlCountCurrent;
 			}
 		}
