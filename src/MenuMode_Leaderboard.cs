@@ -186,8 +186,7 @@ public class MenuMode_Leaderboard : MenuLogicMode
 			{
 				gridItem.transform.parent = uiStackPanel.transform;
 				
-				string testName = entry.name;
-				string name = testName.ToUpper();
+				string name = entry.name.ToUpper();
 				string score = entry.score.ToString();
 				
 				// Names are split at the first space into two lines. "JOHN PAUL SMITH" shows as
