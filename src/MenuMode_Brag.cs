@@ -145,7 +145,7 @@ public class MenuMode_Brag : MenuLogicMode
 		texture2D.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		texture2D.Apply();
 
-		RenderTexture.active = null;;
+		RenderTexture.active = null;
 
 		// In HD the capture is taken at the adjusted resolution and scaled back to 480x480, so the
 		// output size is the same on every definition.
