@@ -639,8 +639,7 @@ public class MenuMode_FrontEnd : MenuLogicMode
     }
     private bool OnDialogRateThisAppCancel_Release()
     {
-    	// Cancel returns false, unlike the other callbacks. What that changes in the dialog is up
-    	// to MenuController.
+    	// Cancel returns false, unlike the other callbacks, so the dialog stays open.
     	return false;
     }
     private bool OnDialogRateThisAppToStoreYes_Release()
