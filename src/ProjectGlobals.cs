@@ -11,11 +11,11 @@ public class LanguageInfo
 	public string		languageCode;
 	public string		cultureCode;
 
-	public LanguageInfo(string a, string b, string c)
+	public LanguageInfo(string languageName, string languageCode, string cultureCode)
 	{
-		languageName = a;
-		languageCode = b;
-		cultureCode = c;
+		this.languageName = languageName;
+		this.languageCode = languageCode;
+		this.cultureCode = cultureCode;
 	}
 }
 
