@@ -112,14 +112,14 @@ public class PlatformController : MonoBehaviour
 		{
 			// Runs of ledge slots are followed by one or two empty slots; the last run may be cut
 			// short at the row end.
-			int num = ZALVATIA.Rand.RandomInt(1, 5);
+			int runLength = ZALVATIA.Rand.RandomInt(1, 5);
 			int empty = ZALVATIA.Rand.RandomInt(1, 3);
 
-			int type = num;
-			while (i < platCnt && num > 0)
+			int type = runLength;
+			while (i < platCnt && runLength > 0)
 			{
 				platTypes[i++] = type;
-				num--;
+				runLength--;
 			}
 			while (i < platCnt && empty > 0)
 			{
