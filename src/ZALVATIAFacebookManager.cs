@@ -122,7 +122,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 			{
 				byte[] 	pngData = File.ReadAllBytes( filename );
 
-				FB.Login("publish_actions", (FBResult isLoggedIn2) => {
+				FB.Login("publish_actions", (FBResult loginResult) => {
 					WWWForm	wwwForm = new WWWForm();
 
 					wwwForm.AddField("message", message );
@@ -514,12 +514,12 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 						if( score != null && score is Dictionary<string, object>)
 						{
 							var scoreData = score as Dictionary<string, object>;
-							object obj2 = 0;
+							object scoreValue = 0;
 
-							if( scoreData.TryGetValue("score", out obj2) && obj2 is long)
+							if( scoreData.TryGetValue("score", out scoreValue) && scoreValue is long)
 							{
 								lbHiScoreFound = true;
-								lbHiScore = (long)obj2;
+								lbHiScore = (long)scoreValue;
 							}
 						}
 					}
@@ -740,16 +740,16 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 			UpdateMyHiScoreInLeaderboard((int)score);
 		}
 
-		var array = GetLeaderboard();
+		var entries = GetLeaderboard();
 		
-		if( array == null)
+		if( entries == null)
 		{
 			myCompletionDelegate(false, "leaderboard not allocated");
 
 			yield break;
 		}
 
-		foreach( var entry in array)
+		foreach( var entry in entries)
 		{
 			if( !lbPictureTextures.ContainsKey(entry.id))
 			{
@@ -821,9 +821,9 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 
 	public static void UpdateMyHiScoreInLeaderboard(int hiScore)
 	{
-		var array = GetLeaderboard();
+		var entries = GetLeaderboard();
 
-		if( array == null)
+		if( entries == null)
 		{
 			return;
 		}
@@ -847,11 +847,11 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 			return;
 		}
 
-		for(int i=0; i<array.Count; i++)
+		for(int i=0; i<entries.Count; i++)
 		{
-			if( array[i].id == myFacebookID)
+			if( entries[i].id == myFacebookID)
 			{
-				array[i].score = (int)Mathf.Max((int)array[i].score, (int)hiScore);
+				entries[i].score = (int)Mathf.Max((int)entries[i].score, (int)hiScore);
 				break;
 			}
 		}
