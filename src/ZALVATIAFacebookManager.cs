@@ -694,7 +694,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 
 			if( score > 0 && (!lbHiScoreFound || score > lbHiScore))
 			{
-				PostScore((int)score, leaderboardDelegate);  // score POST
+				PostScore(score, leaderboardDelegate);  // score POST
 
 				float timer = 0.0f;
 				while( !gotLeaderboard)
@@ -737,7 +737,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 		if( MonoSingleton<GameController>.ValidInstance() && MonoSingleton<GameController>.Instance.Stats != null)
 		{
 			int	score = MonoSingleton<GameController>.Instance.Stats.hiScore;
-			UpdateMyHiScoreInLeaderboard((int)score);
+			UpdateMyHiScoreInLeaderboard(score);
 		}
 
 		var entries = GetLeaderboard();
@@ -851,7 +851,7 @@ public sealed class ZALVATIAFacebookManager : MonoSingletonAuto<ZALVATIAFacebook
 		{
 			if( entries[i].id == myFacebookID)
 			{
-				entries[i].score = (int)Mathf.Max((int)entries[i].score, (int)hiScore);
+				entries[i].score = Mathf.Max(entries[i].score, hiScore);
 				break;
 			}
 		}
