@@ -12,12 +12,12 @@ public class ScubaAdManager
 
     public delegate void AdvertShownDelegate(bool ad_shown);
 
-    public static void CreateAdProviders( int providerCount )
+    public static void CreateAdProviders( int functionFlags )
     {
         if (MonoSingletonAuto<ZALVATIAAdManager>.ValidInstance() == false)
             MonoSingletonAuto<ZALVATIAAdManager>.Create();
 
-        MonoSingletonAuto<ZALVATIAAdManager>.Instance.CreateAdProviders(providerCount);
+        MonoSingletonAuto<ZALVATIAAdManager>.Instance.CreateAdProviders(functionFlags);
     }
 
     public static ZALVATIAAdProvider GetAdProvider( ZALVATIAAdProviderID providerID )
