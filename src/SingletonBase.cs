@@ -107,19 +107,19 @@ public static class SingletonGlobals {
         // FindObjectsOfTypeAll also returns inactive objects. A duplicated type is reported once
         // for each of its instances.
         var found = Resources.FindObjectsOfTypeAll(typeof(MonoSingletonBase)) as MonoBehaviour[];
-        foreach (var sup in found) {
-            var sups = Resources.FindObjectsOfTypeAll(sup.GetType()) as MonoBehaviour[];
-            if (sups.Length > 1) {
-                DebugLog.Error("Singleton Error : [{0}] instances of {1}", sups.Length, sup.GetType().Name);
+        foreach (var singleton in found) {
+            var instances = Resources.FindObjectsOfTypeAll(singleton.GetType()) as MonoBehaviour[];
+            if (instances.Length > 1) {
+                DebugLog.Error("Singleton Error : [{0}] instances of {1}", instances.Length, singleton.GetType().Name);
             }
         }
     }
     public static void DebugDumpSingletons(string msg = "", bool dumpAll = false) {
-        var manners = Resources.FindObjectsOfTypeAll(typeof(MonoSingletonBase)) as MonoSingletonBase[];
-        DebugLog.Info(">>> DebugDumpSingletons() [" + manners.Length + "] : " + msg);
+        var singletons = Resources.FindObjectsOfTypeAll(typeof(MonoSingletonBase)) as MonoSingletonBase[];
+        DebugLog.Info(">>> DebugDumpSingletons() [" + singletons.Length + "] : " + msg);
         if (dumpAll) {
-          for (int i = 0; i < manners.Length; ++i) {
-            DebugLog.Info(">> Singleton " + i + " : " + manners[i].gameObject.name);
+          for (int i = 0; i < singletons.Length; ++i) {
+            DebugLog.Info(">> Singleton " + i + " : " + singletons[i].gameObject.name);
           }
         }
         var destroyOnSaves = Resources.FindObjectsOfTypeAll(typeof(ZALVATIA.DestroyOnSave)) as ZALVATIA.DestroyOnSave[];
