@@ -33,7 +33,7 @@ public sealed class Player : MonoBehaviour
 	private ShopItemInfo costume;
 	private List<ShopItemInfo> accessories;
 	private Animator animator;
-	private HUD_MeshParticles NewBub;
+	private HUD_MeshParticles bubbles;
 	
 	// Immunity flash
 	private float immunityTimer = 0f;
@@ -79,7 +79,7 @@ public sealed class Player : MonoBehaviour
 		
 		animator = null;
 
-		NewBub = Helper.FindInChildren<HUD_MeshParticles>(this, "Bubble");
+		bubbles = Helper.FindInChildren<HUD_MeshParticles>(this, "Bubble");
 		
 		RegisterLogicModes();
 		SetMode(PlayerMode.None);
@@ -366,7 +366,7 @@ public sealed class Player : MonoBehaviour
 		logicController.UpdateController();
 
 		if (MonoSingleton<ParticleController>.ValidInstance())
-			MonoSingleton<ParticleController>.Instance.UpdatePlayerBubblesNew(transform.position, GetMode(), NewBub);
+			MonoSingleton<ParticleController>.Instance.UpdatePlayerBubblesNew(transform.position, GetMode(), bubbles);
 	}
 	
 	/**
@@ -840,7 +840,7 @@ public sealed class Player : MonoBehaviour
 		Vector3 newRealPos = transform.position;
 		
 		// Translate the bubbles by the amount the player has moved
-		NewBub.MoveAll = -(newRealPos-realPos);
+		bubbles.MoveAll = -(newRealPos-realPos);
 		
 		if (animator != null && Time.timeScale > 0f) 
 		{
