@@ -16,14 +16,14 @@ internal class UnityExtender : MonoBehaviour {
     }
 
     /// <summary>
-    /// Calls Step once per frame with eased progress over T seconds; P is clamped, so the last call
-    /// always gets exactly 1.
+    /// Calls step once per frame with eased progress over duration seconds; progress is clamped, so
+    /// the last call always gets exactly 1.
     /// </summary>
-    public static IEnumerator Step(float T, Action<float> Step) {
-        float P = 0;
-        while (P < 1) {
-            P = Mathf.Clamp01(P + Time.deltaTime / T);
-            Step(Mathf.SmoothStep(0, 1, P));
+    public static IEnumerator Step(float duration, Action<float> step) {
+        float progress = 0;
+        while (progress < 1) {
+            progress = Mathf.Clamp01(progress + Time.deltaTime / duration);
+            step(Mathf.SmoothStep(0, 1, progress));
             yield return null;
         }
     }
