@@ -623,7 +623,7 @@ public sealed class Player : MonoBehaviour
 		{
             // Only subtract when the balance still covers the cost, so the count never goes
             // negative. The cost doubles below even when nothing was subtracted.
-            continueToken.count = (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)((int)continueToken.count - stats.continueTokenCost);
+            continueToken.count = (int)continueToken.count - stats.continueTokenCost;
 		}
 		
 		// Double the continue cost for the next continue		
