@@ -353,9 +353,9 @@ public class Enemy : GamePoolObject {
                 // Objects on layer 8 and other enemies leave our span untouched
                 bool ignoreForSpan = false;
                 if (collision.gameObject != null) {
-                    bool isG1Layer = collision.gameObject.layer == 8;
-                    bool isIsEnemy = collision.gameObject.GetComponent<Enemy>() != null;
-                    ignoreForSpan = isG1Layer || isIsEnemy;
+                    bool isFg3Layer = collision.gameObject.layer == 8;
+                    bool isEnemy = collision.gameObject.GetComponent<Enemy>() != null;
+                    ignoreForSpan = isFg3Layer || isEnemy;
                 }
 
                 // Layer 8 objects and other enemies stop this move but leave the span limits
