@@ -476,7 +476,7 @@ public class GameController : MonoSingleton<GameController> {
 
 	// Update setting for auto-sleeping
 	public void UpdateSleepSetting() {
-		bool neverSleep = true;
+		bool canSleep = true;
 
 		switch( GetMode() ) {
 		// Devices are kept awake throughout gameplay. After gameplay ends, they stay awake for
@@ -484,14 +484,14 @@ public class GameController : MonoSingleton<GameController> {
 		case GameMode.Start:
 		case GameMode.MainLoop:
 		case GameMode.Death:
-			neverSleep = false;
+			canSleep = false;
 			break;
 		default:
 			break;
 		}
 
 		int newSetting;
-		if( neverSleep ) {
+		if( canSleep ) {
 			if( sleepTimeout > 0.0f ) {
 				sleepTimeout -= Time.deltaTime;
 				// -1 and -2 are Unity's SleepTimeout.NeverSleep and SleepTimeout.SystemSetting.
