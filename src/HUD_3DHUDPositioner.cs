@@ -54,7 +54,7 @@ public class HUD_3DHUDPositioner : MonoBehaviour
                 {
                     // Shared by all positioners; only the first camera under the found object is
                     // used.
-                    HUDCamera = (Camera)cameraComps[0];
+                    HUDCamera = cameraComps[0];
                 }
             }
         }
