@@ -1,4 +1,4 @@
-namespace DraraTra {
+namespace PolynomialRoots {
   using System;
   using System.Collections.Generic;
 
