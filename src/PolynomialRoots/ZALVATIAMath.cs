@@ -272,9 +272,9 @@ namespace PolynomialRoots {
       }
 
       // Zeros are returned last found first, so zeros at the origin come last.
-      for (int oif = 0; oif <= N - 1; oif++) {
-        Answers.Add(new ComplexZALVATIA(ZeroReal[N - 1 - oif],
-                                   ZeroImag[N - 1 - oif]));
+      for (int k = 0; k <= N - 1; k++) {
+        Answers.Add(new ComplexZALVATIA(ZeroReal[N - 1 - k],
+                                   ZeroImag[N - 1 - k]));
       }
 
       return Answers;
