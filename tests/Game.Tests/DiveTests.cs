@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Job 3 (a dive) and job 5 (pickups and enemies).
+// A dive, and the pickups and enemies met on it.
 public class DiveTests : GameTest
 {
 	[Theory]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 17: the level and the camera; and job 5's pearl, spawned by a kit piece.
+// The level and the camera, and a pearl spawned by a kit piece.
 public class LevelTests : GameTest
 {
 	// A kit piece 20 high: its renderers mark its top and bottom, its end locator the bottom.

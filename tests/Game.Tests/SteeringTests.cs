@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 4: steering. GameControls maps each control mode's input to tiltX in -1..1 (tiltMax 0.5 and
+// Steering: GameControls maps each control mode's input to tiltX in -1..1 (tiltMax 0.5 and
 // touchMax 0.3 come from the tweaks); presses and releases last one frame.
 public class SteeringTests : GameTest
 {
