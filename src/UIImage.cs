@@ -467,10 +467,10 @@ public sealed class UIImage : UIElement
 				
 		// For example, a pivot of (0.5, 0.5) and a size of 100 x 40 give a left edge of -50, a
 		// right edge of 50, a bottom of -20 and a top of 20.
-		float renderTransformLeft = -renderTransform.pivot.x * (float)_renderSize.width;
-		float renderTransformBottom = -renderTransform.pivot.y * (float)_renderSize.height;
-		float renderTransformRight = renderTransformLeft + (float)_renderSize.width;
-		float renderTransformTop = renderTransformBottom + (float)_renderSize.height;
+		float renderTransformLeft = -renderTransform.pivot.x * _renderSize.width;
+		float renderTransformBottom = -renderTransform.pivot.y * _renderSize.height;
+		float renderTransformRight = renderTransformLeft + _renderSize.width;
+		float renderTransformTop = renderTransformBottom + _renderSize.height;
 		
 		mesh.Clear();
 		
