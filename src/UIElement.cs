@@ -20,40 +20,40 @@ public partial class UIElement : MonoBehaviour
         /// </summary>
         public void Calculate(UIElement e)
         {
-            float h;
-            float s;
+            float width;
+            float height;
 
             float scale = UIManager.Instance.DefinitionScalar;
 
             if (float.IsNaN(e.Width))
-                h = float.PositiveInfinity;
+                width = float.PositiveInfinity;
             else
-                h = e.width;
+                width = e.width;
 
             // With Width 80, MinWidth 100, MaxWidth infinite and scale 2, both min and max become
             // 200.
-            this.maxWidth = Mathf.Max(Mathf.Min(h, e.maxWidth), e.minWidth) * scale;
+            this.maxWidth = Mathf.Max(Mathf.Min(width, e.maxWidth), e.minWidth) * scale;
 
             if (float.IsNaN(e.Width))
-                h = 0.0f;
+                width = 0.0f;
             else
-                h = e.width;
+                width = e.width;
 
-            this.minWidth = Mathf.Max(Mathf.Min(e.maxWidth, h), e.minWidth) * scale;
+            this.minWidth = Mathf.Max(Mathf.Min(e.maxWidth, width), e.minWidth) * scale;
 
             if (float.IsNaN(e.Height))
-                s = float.PositiveInfinity;
+                height = float.PositiveInfinity;
             else
-                s = e.height;
+                height = e.height;
 
-            this.maxHeight = Mathf.Max(Mathf.Min(s, e.maxHeight), e.minHeight) * scale;
+            this.maxHeight = Mathf.Max(Mathf.Min(height, e.maxHeight), e.minHeight) * scale;
 
             if (float.IsNaN(e.Height))
-                s = 0.0f;
+                height = 0.0f;
             else
-                s = e.height;
+                height = e.height;
 
-            this.minHeight = Mathf.Max(Mathf.Min(e.maxHeight, s), e.minHeight) * scale;
+            this.minHeight = Mathf.Max(Mathf.Min(e.maxHeight, height), e.minHeight) * scale;
         }
     }
 
