@@ -1346,10 +1346,10 @@ public partial class UIElement : MonoBehaviour
 
         // The renderer and collider follow visibility in the whole chain of parents, not just this
         // element's own setting.
-        bool i = this.GetIsVisibleInHierarchy();
+        bool visible = this.GetIsVisibleInHierarchy();
 
-        if (r) r.enabled = i;
-        if (c) c.enabled = i;
+        if (r) r.enabled = visible;
+        if (c) c.enabled = visible;
 
         this.Invalidate(InvalidateFlags.Measure | InvalidateFlags.Arrange | InvalidateFlags.Render | InvalidateFlags.Mesh | InvalidateFlags.ParentMeasure | InvalidateFlags.ParentArrange);
 
@@ -1391,7 +1391,7 @@ public partial class UIElement : MonoBehaviour
     {
         // determine the nearest UIElement parent in the transform hierarchy, and use that as the cached parent
         Transform t = this.transform.parent;
-        bool i = true;
+        bool noParentYet = true;
 
         this.MeasureDirty = true;
 
@@ -1400,12 +1400,12 @@ public partial class UIElement : MonoBehaviour
             UIElement e = t.GetComponent<UIElement>();
             if (e)
             {
-                if (i)
+                if (noParentYet)
                 {
                     if (this.parent != e)
                         this.parent = e;
 
-                    i = false;
+                    noParentYet = false;
                 }
 
                 if (e is UIRoot)
@@ -1417,7 +1417,7 @@ public partial class UIElement : MonoBehaviour
             t = t.parent;
         }
 
-        if (i)
+        if (noParentYet)
             this.parent = null;
 
         this.root = this as UIRoot;
@@ -1466,20 +1466,20 @@ public partial class UIElement : MonoBehaviour
         if (this.visibility == UIElement.VisibilityType.Visible)
         {
             UIElement p = this.parent;
-            bool v = true;
+            bool parentsVisible = true;
 
             while (p)
             {
                 if (p.Visibility != UIElement.VisibilityType.Visible)
                 {
-                    v = false;
+                    parentsVisible = false;
                     break;
                 }
 
                 p = p.parent;
             }
 
-            if (v)
+            if (parentsVisible)
                 OnVisibilityChangedRecursive(true);
         }
         else
@@ -1597,7 +1597,7 @@ public partial class UIElement : MonoBehaviour
     /// </summary>
     public void Measure(Size availableSize)
     {
-        bool h = availableSize.width != _previousAvailableSize.width ||
+        bool constraintChanged = availableSize.width != _previousAvailableSize.width ||
                    availableSize.height != _previousAvailableSize.height;
 
         // A collapsed element takes no space and does no measuring. It still records a changed
@@ -1610,7 +1610,7 @@ public partial class UIElement : MonoBehaviour
                this.InMeasureQueue = false;
             }
 
-            if (h)
+            if (constraintChanged)
             {
                 this.MeasureDirty = true;
                 _previousAvailableSize = availableSize;
@@ -1619,7 +1619,7 @@ public partial class UIElement : MonoBehaviour
             return;
         }
 
-        if (this.IsMeasureValid && !this.NeverMeasured && !h)
+        if (this.IsMeasureValid && !this.NeverMeasured && !constraintChanged)
             return;
 
         // A new measure always means a new arrange, so the arrange is queued before the measure
@@ -1746,12 +1746,12 @@ public partial class UIElement : MonoBehaviour
             return;
         }
 
-        bool h = finalRect.width != _finalRect.width ||
+        bool rectChanged = finalRect.width != _finalRect.width ||
                    finalRect.height != _finalRect.height ||
                    finalRect.x != _finalRect.x ||
                    finalRect.y != _finalRect.y;
 
-        if (this.IsArrangeValid && !(this.NeverArranged) && !h)
+        if (this.IsArrangeValid && !(this.NeverArranged) && !rectChanged)
             return;
 
         this.NeverArranged = false;
