@@ -1630,7 +1630,7 @@ public partial class UIElement : MonoBehaviour
 
         // The desired size is copied before MeasureCore so the parent is told only when the result
         // really changed, which stops needless re-measures up the tree.
-        Size d = new Size(this._desiredSize.width, this._desiredSize.height);
+        Size previousDesiredSize = new Size(this._desiredSize.width, this._desiredSize.height);
 
         this.MeasureCore(availableSize);
         
@@ -1649,7 +1649,7 @@ public partial class UIElement : MonoBehaviour
 
         // The parent is notified only when this element has one and its desired size differs from
         // the value before the measure.
-        if ((this._desiredSize != d) && this.parent)
+        if ((this._desiredSize != previousDesiredSize) && this.parent)
         {
             this.parent.OnChildDesiredSizeChanged(this);
         }
@@ -1677,48 +1677,48 @@ public partial class UIElement : MonoBehaviour
         constrained.width = Mathf.Max(_sMM.minWidth, Mathf.Min(constrained.width, _sMM.maxWidth));
         constrained.height = Mathf.Max(_sMM.minHeight, Mathf.Min(constrained.height, _sMM.maxHeight));
 
-        Size s = this.MeasureOverride(constrained);
+        Size measured = this.MeasureOverride(constrained);
 
         // The min limits apply after MeasureOverride so content can never report less than
         // MinWidth/MinHeight.
-        s.width = Mathf.Max(s.width, _sMM.minWidth);
-        s.height = Mathf.Max(s.height, _sMM.minHeight);
+        measured.width = Mathf.Max(measured.width, _sMM.minWidth);
+        measured.height = Mathf.Max(measured.height, _sMM.minHeight);
 
         _clipped = false;
         // The size is saved before the max and available-size clamps so ArrangeCore can give
         // clipped content its full extent.
-        _unclippedDesiredSize = s;
+        _unclippedDesiredSize = measured;
 
-        if (s.width > _sMM.maxWidth)
+        if (measured.width > _sMM.maxWidth)
         {
-            s.width = _sMM.maxWidth;
+            measured.width = _sMM.maxWidth;
             _clipped = true;
         }
 
-        if (s.height > _sMM.maxHeight)
+        if (measured.height > _sMM.maxHeight)
         {
-            s.height = _sMM.maxHeight;
+            measured.height = _sMM.maxHeight;
             _clipped = true;
         }
 
-        Size w = new Size(s.width + _sMarginSize.width, s.height + _sMarginSize.height);
+        Size withMargin = new Size(measured.width + _sMarginSize.width, measured.height + _sMarginSize.height);
 
         // The desired size including margins never exceeds the available size; any overflow is
         // recorded through _clipped.
-        if (w.width > availableSize.width)
+        if (withMargin.width > availableSize.width)
         {
-            w.width = availableSize.width;
+            withMargin.width = availableSize.width;
             _clipped = true;
         }
 
-        if (w.height > availableSize.height)
+        if (withMargin.height > availableSize.height)
         {
-            w.height = availableSize.height;
+            withMargin.height = availableSize.height;
             _clipped = true;
         }
 
-        _desiredSize.width = Mathf.Max(0.0f, w.width);
-        _desiredSize.height = Mathf.Max(0.0f, w.height);
+        _desiredSize.width = Mathf.Max(0.0f, withMargin.width);
+        _desiredSize.height = Mathf.Max(0.0f, withMargin.height);
     }
 
     protected virtual Size MeasureOverride(Size constrainedSize)
@@ -1828,15 +1828,15 @@ public partial class UIElement : MonoBehaviour
 
         // The max limit caps the arranged size but never goes below the unclipped desired size. If
         // the content measured 300 and the max is 200, the arrange size can still stay 300.
-        float w = Mathf.Max(_sUnclippedDesiredSize.width, _sMM.maxWidth);
+        float limit = Mathf.Max(_sUnclippedDesiredSize.width, _sMM.maxWidth);
 
-        if (w < _sArrangeSize.width)
-            _sArrangeSize.width = w;
+        if (limit < _sArrangeSize.width)
+            _sArrangeSize.width = limit;
 
-        w = Mathf.Max(_sUnclippedDesiredSize.height, _sMM.maxHeight);
+        limit = Mathf.Max(_sUnclippedDesiredSize.height, _sMM.maxHeight);
 
-        if (w < _sArrangeSize.height)
-            _sArrangeSize.height = w;
+        if (limit < _sArrangeSize.height)
+            _sArrangeSize.height = limit;
 
         Size finalSize = this.ArrangeOverride(_sArrangeSize);
 
@@ -1846,21 +1846,21 @@ public partial class UIElement : MonoBehaviour
         _sClientSize.width = Mathf.Max(0.0f, finalRect.width - _sMarginSize.width);
         _sClientSize.height = Mathf.Max(0.0f, finalRect.height - _sMarginSize.height);
 
-        Vector2 o = this.ComputeAlignmentOffset(_sClientSize, finalSize);
+        Vector2 offset = this.ComputeAlignmentOffset(_sClientSize, finalSize);
 
         if (this.marginMode == UIElement.MarginModeType.Integer)
         {
-            o.x += finalRect.x + UIUtility.AdjustForDefinition(this.margin.left);
-            o.y += finalRect.y + UIUtility.AdjustForDefinition(this.margin.top);
+            offset.x += finalRect.x + UIUtility.AdjustForDefinition(this.margin.left);
+            offset.y += finalRect.y + UIUtility.AdjustForDefinition(this.margin.top);
         }
         else
         {
-            o.x += finalRect.x + UIUtility.AdjustForDefinition(this.marginFloat.xMin);
-            o.y += finalRect.y + UIUtility.AdjustForDefinition(this.marginFloat.yMin);
+            offset.x += finalRect.x + UIUtility.AdjustForDefinition(this.marginFloat.xMin);
+            offset.y += finalRect.y + UIUtility.AdjustForDefinition(this.marginFloat.yMin);
         }
 
-        _renderOffset.x = o.x;
-        _renderOffset.y = o.y;
+        _renderOffset.x = offset.x;
+        _renderOffset.y = offset.y;
 
         this.InvalidateRender();
 
@@ -1894,7 +1894,7 @@ public partial class UIElement : MonoBehaviour
 
     private Vector2 ComputeAlignmentOffset(Size clientSize, Size inkSize)
     {
-        Vector2 o = Vector2.zero;
+        Vector2 offset = Vector2.zero;
 
         UIElement.HorizontalAlignmentType h = this.horizontalAlignment;
         UIElement.VerticalAlignmentType v = this.verticalAlignment;
@@ -1916,31 +1916,31 @@ public partial class UIElement : MonoBehaviour
         // Center or Stretch gives x = 20 and Right gives x = 40.
         if (h == UIElement.HorizontalAlignmentType.Center || h == UIElement.HorizontalAlignmentType.Stretch)
         {
-            o.x = (clientSize.width - inkSize.width) * 0.5f;
+            offset.x = (clientSize.width - inkSize.width) * 0.5f;
         }
         else if (h == UIElement.HorizontalAlignmentType.Right)
         {
-            o.x = clientSize.width - inkSize.width;
+            offset.x = clientSize.width - inkSize.width;
         }
         else
         {
-            o.x = 0.0f;
+            offset.x = 0.0f;
         }
 
         if (v == UIElement.VerticalAlignmentType.Center || v == UIElement.VerticalAlignmentType.Stretch)
         {
-            o.y = (clientSize.height - inkSize.height) * 0.5f;
+            offset.y = (clientSize.height - inkSize.height) * 0.5f;
         }
         else if (v == UIElement.VerticalAlignmentType.Bottom)
         {
-            o.y = clientSize.height - inkSize.height;
+            offset.y = clientSize.height - inkSize.height;
         }
         else
         {
-            o.y = 0.0f;
+            offset.y = 0.0f;
         }
 
-        return o;
+        return offset;
     }
 
     public void Render(bool allowInactive = false)
