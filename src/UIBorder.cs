@@ -547,7 +547,7 @@ public sealed class UIBorder : UIDecorator
 		// Starts by assuming a rebuild; each branch below clears this only when the current
 		// material already matches the border type, so an unchanged setup keeps its instance and
 		// its pending values.
-		bool flag = true;
+		bool rebuild = true;
 		if (this.material)
 		{
 			BorderType borderType = this.type;
@@ -561,33 +561,32 @@ public sealed class UIBorder : UIDecorator
 						// always a copy made with new Material, never the source itself.
 						if (this.imageMaterial && this.material.name == this.imageMaterial.name)
 						{
-							flag = false;
+							rebuild = false;
 						}
 					}
 				}
 				else if (this.atlas && this.material.name == this.atlas.GetActiveMaterial(true).name)
 				{
-					flag = false;
+					rebuild = false;
 				}
 			}
 			else if (this.material.mainTexture == this.solidTexture)
 			{
 				// Alpha exactly 1 selects the opaque shader; any other alpha, even 0.999, needs
 				// the transparent one, so a colour change across that line forces a new material.
-				bool flag2 = this.colour.a == 1f;
-				if (flag2)
+				if (this.colour.a == 1f)
 				{
 					if (this.material.shader.name == "ZALVATIA/GUI/Diffuse")
 					{
-						flag = false;
+						rebuild = false;
 					}
 				}
 				else if (this.material.shader.name == "ZALVATIA/GUI/Transparent")
 				{
-					flag = false;
+					rebuild = false;
 				}
 			}
-			if (flag)
+			if (rebuild)
 			{
 				// Outside play mode Destroy is not allowed on assets, so the edit-time path
 				// destroys immediately.
@@ -602,7 +601,7 @@ public sealed class UIBorder : UIDecorator
 				this.material = null;
 			}
 		}
-		if (flag)
+		if (rebuild)
 		{
 			BorderType borderType = this.type;
 			if (borderType != BorderType.Solid)
