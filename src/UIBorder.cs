@@ -406,9 +406,9 @@ public sealed class UIBorder : UIDecorator
 	{
 		if (this.material)
 		{
-			foreach (KeyValuePair<string, float> current in this.materialFloatValues)
+			foreach (KeyValuePair<string, float> pair in this.materialFloatValues)
 			{
-				this.material.SetFloat(current.Key, current.Value);
+				this.material.SetFloat(pair.Key, pair.Value);
 			}
 			// Values are cleared once applied, so they reach only the material that exists now; a
 			// later rebuilt material will not get them again.
@@ -502,36 +502,36 @@ public sealed class UIBorder : UIDecorator
 	{
 		// Border and padding are stored before definition scaling and are scaled here, in
 		// ArrangeOverride and in BuildMesh in the same way, so measure and arrange agree.
-		UIElement.Size a = UIUtility.AdjustForDefinition(base.RectOffsetToSize(this.border));
-		UIElement.Size a2 = UIUtility.AdjustForDefinition(base.RectOffsetToSize(this.padding));
+		UIElement.Size borderSize = UIUtility.AdjustForDefinition(base.RectOffsetToSize(this.border));
+		UIElement.Size paddingSize = UIUtility.AdjustForDefinition(base.RectOffsetToSize(this.padding));
 		UIElement.Size size = default(UIElement.Size);
-		UIElement.Size b = new UIElement.Size(a.width + a2.width, a.height + a2.height);
+		UIElement.Size insetSize = new UIElement.Size(borderSize.width + paddingSize.width, borderSize.height + paddingSize.height);
 		if (this.child)
 		{
 			// Space left for the child is clamped at zero, so border and padding larger than the
 			// constraint never pass a negative size.
-			UIElement.Size availableSize = new UIElement.Size(Mathf.Max(0f, constraintSize.width - b.width), Mathf.Max(0f, constraintSize.height - b.height));
+			UIElement.Size availableSize = new UIElement.Size(Mathf.Max(0f, constraintSize.width - insetSize.width), Mathf.Max(0f, constraintSize.height - insetSize.height));
 			this.child.Measure(availableSize);
-			size.width = this.child.DesiredSize.width + b.width;
-			size.height = this.child.DesiredSize.height + b.height;
+			size.width = this.child.DesiredSize.width + insetSize.width;
+			size.height = this.child.DesiredSize.height + insetSize.height;
 		}
 		else
 		{
 			// With no child, the desired size is just border plus padding.
-			size = b;
+			size = insetSize;
 		}
 		return size;
 	}
 
 	protected override UIElement.Size ArrangeOverride(UIElement.Size finalSize)
 	{
-		Rect rt = new Rect(0f, 0f, finalSize.width, finalSize.height);
+		Rect outerRect = new Rect(0f, 0f, finalSize.width, finalSize.height);
 		// The child is placed inside the border first and then inside the padding; both insets
 		// clamp width and height at zero.
-		Rect rt2 = UIBorder.DeflateRect(rt, UIUtility.AdjustForDefinition(this.border));
+		Rect innerRect = UIBorder.DeflateRect(outerRect, UIUtility.AdjustForDefinition(this.border));
 		if (this.child)
 		{
-			Rect finalRect = UIBorder.DeflateRect(rt2, UIUtility.AdjustForDefinition(this.padding));
+			Rect finalRect = UIBorder.DeflateRect(innerRect, UIUtility.AdjustForDefinition(this.padding));
 			this.child.Arrange(finalRect);
 		}
 		return finalSize;
