@@ -420,12 +420,12 @@ public sealed class UIBorder : UIDecorator
 	{
 		if (this.material)
 		{
-			this.material.SetFloat("_Pressed", (!pressed) ? 0f : 1f);
+			this.material.SetFloat("_Pressed", pressed ? 1f : 0f);
 			return true;
 		}
 		// With no material yet, the value is held and applied by SetMaterialValues after the next
 		// CreateMaterial.
-		this.materialFloatValues["_Pressed"] = ((!pressed) ? 0f : 1f);
+		this.materialFloatValues["_Pressed"] = pressed ? 1f : 0f;
 		return false;
 	}
 
