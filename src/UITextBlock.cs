@@ -513,19 +513,19 @@ public class UITextBlock : UIElement
 				// when a block wakes before them.
 				Core.Init();
 			}
-			string text = TextManager.Msg(this.textManagerMessage);
-			if (text != string.Empty)
+			string localizedText = TextManager.Msg(this.textManagerMessage);
+			if (localizedText != string.Empty)
 			{
-				UIFont.ValidateString(ref text);
+				UIFont.ValidateString(ref localizedText);
 				// The handler receives the message key and the localized text, and its return
 				// value becomes Text.
 				if (this.onFormatTextEvent != null)
 				{
-					this.Text = this.onFormatTextEvent(this.textManagerMessage, text);
+					this.Text = this.onFormatTextEvent(this.textManagerMessage, localizedText);
 				}
 				else
 				{
-					this.Text = text;
+					this.Text = localizedText;
 				}
 			}
 		}
@@ -725,7 +725,7 @@ public class UITextBlock : UIElement
 				}
 			}
 		}
-		UITextBlock.TextLineInfo item = new UITextBlock.TextLineInfo
+		UITextBlock.TextLineInfo line = new UITextBlock.TextLineInfo
 		{
 			startIndex = _startIndex,
 			endIndex = _endIndex,
@@ -734,7 +734,7 @@ public class UITextBlock : UIElement
 			height = _height,
 			yAdjust = ((yAdjust != float.PositiveInfinity) ? (-yAdjust) : 0f)
 		};
-		this.lineInfo.Add(item);
+		this.lineInfo.Add(line);
 	}
 
 	/// <summary>
